@@ -318,7 +318,7 @@ namespace Beltaro.BlocoX
 
         {
             if (m_SInterrupt.Status == eInterrupStatus.Atendida ||
-                m_SInterrupt.Status == eInterrupStatus.Rejeitada || m_SInterrupt.Status == eInterrupStatus.NaoExite)
+                m_SInterrupt.Status == eInterrupStatus.Rejeitada || m_SInterrupt.Status == eInterrupStatus.SemSolicitacao)
 
                 break;
 
@@ -351,7 +351,7 @@ namespace Beltaro.BlocoX
         var TipoMsg = Log.Ocorrencia.Generico;
 
         //Testa se há outro contexto de solicitação em processamento
-        if (m_SInterrupt.Status == eInterrupStatus.NaoExite)
+        if (m_SInterrupt.Status == eInterrupStatus.SemSolicitacao)
 
         {
             switch (TipoProc)

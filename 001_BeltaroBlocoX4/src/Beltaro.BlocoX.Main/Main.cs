@@ -124,7 +124,7 @@ namespace Beltaro.BlocoX
                         }
                     }
 
-                    if (m_ContextoOperacao == eContextoOperacao.Inicializando)
+                    if (m_ContextoOperacao == eContextoOperacao.Normal)
                     {
                         AnalisarPendencias(blnExibirMensagem, Contexto);
                     }

@@ -1,18 +1,9 @@
-using Beltaro.BlocoX.DAO;
-using Beltaro.BlocoX.DTO;
-using Beltaro.BlocoX.DTO.Constantes;
-using Beltaro.BlocoX.Execucao;
-using Beltaro.BlocoX.Execucao.Util;
-using Beltaro.BlocoX.Model;
 using Beltaro.BlocoX.Properties;
 using Beltaro.BlocoX.Util;
 using System;
 using System.Security.Authentication;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Transmissao;
-using RZRetorno = Transmissao.Retorno;
-using RZCRO = Transmissao.dadosCRO;
 namespace Beltaro.BlocoX
 {
     public partial class Main
@@ -60,6 +51,15 @@ namespace Beltaro.BlocoX
             Normal,
             Recuperacao1,
             Recuperacao2
+        }
+        private enum eTipoSituacao
+        {
+            eSit_ErroGeracao = 5,
+            eSit_GerarSucesso = 6
+        }
+        private static class EnumTipoExecucao
+        {
+            public const int ACBrLib = 1;
         }
         private struct sInterrupcao
         {

@@ -417,7 +417,7 @@ namespace Beltaro.BlocoX
                                         {
                                             if (!ObterPendencia(TipoPendencia))
                                             {
-                                                ObterPendencia(((TipoPendencia == eTipoPendencia.Consultar) ? (eTipoPendencia.AntesConsultar) : (eTipoPendencia.Transmitir)));
+                                                ObterPendencia(((TipoPendencia == eTipoPendencia.Consultar) ? (eTipoPendencia.AntesConsultar) : (eTipoPendencia.AntesTransmitir)));
                                             }
                                         }
                                     }

@@ -71,6 +71,12 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Interfaces
         /// Erro de Aplicação, relacionado a uma situação específica do Sistema
         /// </summary>
         [Description("Erro Aplicação")]
-        ErroAplicacao = 99
+        ErroAplicacao = 99,
+
+        /// <summary>
+        /// Falha na comunicação com a SEFAZ
+        /// </summary>
+        [Description("Erro Retorno SEFAZ")]
+        RetornoSefazErro = -3
     }
 }

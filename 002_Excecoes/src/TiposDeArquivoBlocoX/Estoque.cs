@@ -189,7 +189,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
                 else
                     SituacaoProcessamentoDescricao = "";
 
-                if ((Status == StatusRetornoBlocoX.Schema_Error) || (Status == StatusRetornoBlocoX.Sucesso))
+                if ((Status == StatusRetornoBlocoX.Aguardando) || (Status == StatusRetornoBlocoX.Sucesso))
                 {
                     if (ExisteTagInformada("Recibo") && ExisteConteudoNaTagInformada("Recibo"))
                     {

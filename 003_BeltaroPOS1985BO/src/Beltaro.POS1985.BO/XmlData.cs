@@ -128,7 +128,7 @@ namespace Beltaro.POS1985.BO
             settings.DtdProcessing = DtdProcessing.Ignore;
             settings.XmlResolver = null;
             dsCarregaXML.ReadXml(XmlReader.Create(s, settings));
-            return dsCarregaXML.Tables["0"];
+            return dsCarregaXML.Tables[0];
         }
     }
 }

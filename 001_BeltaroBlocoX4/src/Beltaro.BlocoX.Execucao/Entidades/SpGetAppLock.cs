@@ -1,5 +1,3 @@
-using Beltaro.BlocoX.DAO;
-using Beltaro.BlocoX.DTO;
 using Beltaro.BlocoX.Util;
 using System;
 
@@ -7,11 +5,11 @@ namespace Beltaro.BlocoX
 {
     class SpGetAppLock
     {
-        public SpGetAppLock(Beltaro.BlocoX.DTO.DadosAcesso dadosAcesso)
+        public SpGetAppLock(Beltaro.BlocoX.DadosAcesso dadosAcesso)
         {
            DadosAcesso = dadosAcesso;
         }
-        Beltaro.BlocoX.DTO.DadosAcesso DadosAcesso { set; get; }
+        Beltaro.BlocoX.DadosAcesso DadosAcesso { set; get; }
         public int RESULT { set; get; }
 
         public SpGetAppLock dsSpGetAppLock(dynamic lista)

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Data.SqlClient;
-using Beltaro.BlocoX.Execucao.Util;
 using Beltaro.BlocoX.Transmissao.PriviNia.DTO;
 
 namespace Beltaro.BlocoX.Util

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dapper;
-using Beltaro.BlocoX.Dal;
 using Beltaro.BlocoX.Models;
-using Beltaro.BlocoX.Resources;
-using Beltaro.BlocoX.Transmissao.PriviNia.Entidades;
 using Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX;
 
 namespace Beltaro.BlocoX

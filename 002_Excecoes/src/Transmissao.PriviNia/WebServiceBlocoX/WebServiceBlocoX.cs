@@ -45,7 +45,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Consultar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(SivEcfWebServiceException), Action="http://webservice.ecf.tributos.sef.sc.gov.br/Consultar/IntegracaoSivEcfException" +
             "", Name="SivEcfWebServiceException", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br")]
-        [System.Xml.Serialization.XmlSerializerFormatAttribute(SupportFaults=true)]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         ConsultarResponse Consultar(ConsultarRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Consultar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarResponse")]
@@ -54,7 +54,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Enviar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/EnviarResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(SivEcfWebServiceException), Action="http://webservice.ecf.tributos.sef.sc.gov.br/Enviar/IntegracaoSivEcfException" +
             "", Name="SivEcfWebServiceException", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br")]
-        [System.Xml.Serialization.XmlSerializerFormatAttribute(SupportFaults=true)]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         EnviarResponse Enviar(EnviarRequest request);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Enviar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/EnviarResponse")]
@@ -63,7 +63,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Validar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ValidarResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(SivEcfWebServiceException), Action="http://webservice.ecf.tributos.sef.sc.gov.br/Validar/IntegracaoSivEcfException" +
             "", Name="SivEcfWebServiceException", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br")]
-        [System.Xml.Serialization.XmlSerializerFormatAttribute(SupportFaults=true)]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         ValidarResponse Validar(ValidarRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/Validar", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ValidarResponse")]
@@ -72,7 +72,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarSituacaoPafEcf", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarSituacaoPafEcfResponse")]
         [System.ServiceModel.FaultContractAttribute(typeof(SivEcfWebServiceException), Action="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarSituacaoPafEcf/IntegracaoSivEc" +
             "fException", Name="SivEcfWebServiceException", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br")]
-        [System.Xml.Serialization.XmlSerializerFormatAttribute(SupportFaults=true)]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
         ConsultarSituacaoPafEcfResponse ConsultarSituacaoPafEcf(ConsultarSituacaoPafEcfRequest request);
 
         [System.ServiceModel.OperationContractAttribute(Action="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarSituacaoPafEcf", ReplyAction="http://webservice.ecf.tributos.sef.sc.gov.br/ConsultarSituacaoPafEcfResponse")]
@@ -90,6 +90,15 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
     {
 
         private EnviarRequestBody bodyField;
+
+        public EnviarRequest()
+        {
+        }
+
+        public EnviarRequest(EnviarRequestBody Body)
+        {
+            this.bodyField = Body;
+        }
         /// <remarks/>
         [System.ServiceModel.MessageBodyMemberAttribute(Name="Enviar", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br", Order=0)]
         public EnviarRequestBody Body
@@ -210,6 +219,15 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
     {
 
         private ConsultarRequestBody bodyField;
+
+        public ConsultarRequest()
+        {
+        }
+
+        public ConsultarRequest(ConsultarRequestBody Body)
+        {
+            this.bodyField = Body;
+        }
 
         /// <remarks/>
         [System.ServiceModel.MessageBodyMemberAttribute(Name="Consultar", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br", Order=0)]

@@ -264,7 +264,7 @@ namespace Beltaro.BlocoX {
 			}
 			
 			//Solicita a interrupção para os eventos do Timer.
-			if (SolicitarInterrupcao(Tipo == 1 ? eTipoArquivo.UnicoRZ : eTipoArquivo.UnicoEM, 0, IdEquipamento, Referencia, CRO, CRZ, 0, blnForcaGerar, true)) {
+			if (SolicitarInterrupcao(Tipo == 1 ? eTipoArquivo.EspecificoRZ : eTipoArquivo.EspecificoEM, 0, IdEquipamento, Referencia, CRO, CRZ, 0, blnForcaGerar, true)) {
 				
 				try {
 					m_objArquivoAtual.PermiteTrocarArquivo = false;
@@ -273,7 +273,7 @@ namespace Beltaro.BlocoX {
 					BlocoX = m_objArquivoAtual;
 					
 					strOperacao = "gerar um arquivo";
-					eTipoArquivo eTipo = Tipo == 1 ? eTipoArquivo.UnicoRZ : eTipoArquivo.UnicoEM;
+					eTipoArquivo eTipo = Tipo == 1 ? eTipoArquivo.EspecificoRZ : eTipoArquivo.EspecificoEM;
 					m_ContextoProc = eTipo;
 					m_AcaoAtual = eAcaoAtual.GerandoArquivo;
 					bool blnGerou = GerarUmArquivoInterno(m_objArquivoAtual);
@@ -322,7 +322,7 @@ namespace Beltaro.BlocoX {
 			//Solicita a interrupção para os eventos do Timer.
 			try {
 				strOperacao = "verificar pendências";
-				eTipo = Tipo == 1 ? eTipoArquivo.RZ : eTipoArquivo.EM;
+				eTipo = Tipo == 1 ? eTipoArquivo.SohRZ : eTipoArquivo.SohEM;
 				if (SolicitarInterrupcao(eTipo, 0, "", DateTime.Now, 0, 0, 0, false, true)) {
 					m_objArquivoAtual = null; //Contexto de propósito geral: não importa o arquivo pendente, apenas o primeiro que atenda aos demais critérios de filtro
 					VerificarPendencias(false, eTipo, true);

@@ -1,5 +1,4 @@
 using Beltaro.BlocoX.Models;
-using Beltaro.BlocoX.Transmissao.PriviNia.Constantes;
 using Beltaro.BlocoX.Transmissao.PriviNia.DTO;
 using Beltaro.BlocoX.Util;
 using System;

@@ -11,7 +11,6 @@ using System.Data.SqlClient;
 using Beltaro.BlocoX.Transmissao.PriviNia.DTOs;
 using System.Data;
 using Beltaro.BlocoX.Transmissao.PriviNia.Interfaces;
-using Beltaro.BlocoX.Arquivo;
 using Dapper;
 using Beltaro.BlocoX.Models;
 using Beltaro.BlocoX.Util;
@@ -294,7 +293,7 @@ namespace Beltaro.BlocoX
                 objArquivo.RECIBO = recibo;
                 objArquivo.objArqBX.Recibo = recibo;
                 objArquivo.objArqBX.SituacaoProcessamentoDescricao = "";
-                objArquivo.objArqBX.Status = StatusRetornoBlocoX.EmFilaProcessamento;
+                objArquivo.objArqBX.Status = StatusRetornoBlocoX.Aguardando;
 
                 GetTable objTable = new GetTable(_dadosAcesso);
 
@@ -388,7 +387,7 @@ namespace Beltaro.BlocoX
                         AtualizarPendencia(objArquivo);
 
                         break;
-                    case StatusRetornoBlocoX.EmFilaProcessamento:
+                    case StatusRetornoBlocoX.Aguardando:
                         enumOcorrencia = Log.Ocorrencia.RetSEFAZaguardando;
                         if (objArquivo.objArqBX.Recibo.Length > 0)
                         {
@@ -424,7 +423,7 @@ namespace Beltaro.BlocoX
                         enumOcorrencia = Log.Ocorrencia.TransmissaoErro;
                         break;
                 }
-                if (objArquivo.objArqBX.Status != StatusRetornoBlocoX.EmFilaProcessamento || (int)objArquivo.objArqBX.Status != objArquivo.COD_RET_SEFAZ)
+                if (objArquivo.objArqBX.Status != StatusRetornoBlocoX.Aguardando || (int)objArquivo.objArqBX.Status != objArquivo.COD_RET_SEFAZ)
                 {
                     strMensagem = objArquivo.objArqBX.SituacaoProcessamentoDescricao;
                     if (objArquivo.objArqBX.SituacaoProcessamentoDescricao.Length > 0 && objArquivo.objArqBX.Mensagem.Length > 0)
@@ -584,7 +583,7 @@ namespace Beltaro.BlocoX
             string strArquivo = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + "BX.cfg";
             string strConteudo = "";
 
-            if (this.ConfigFile.InfoConexao.Servidor.Length > 0)
+            if (configFile.InfoConexao.Servidor.Length > 0)
             {
                 strConteudo = strConteudo + cstServidor + configFile.InfoConexao.Servidor + cstCRLF;
                 strConteudo = strConteudo + cstBD + configFile.InfoConexao.BD + cstCRLF;
