@@ -17,6 +17,8 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
         public string Cliente { get; set; }
         public string CodigoClienteVarejo { get; set; }
         public string IdEquipamentoDav { get; set; }
+        public Order() { }
+
         public Order(IDataReader dr1)
         {
             this.Completar(dr1);

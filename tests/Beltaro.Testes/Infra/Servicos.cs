@@ -49,7 +49,9 @@ namespace Beltaro.Testes.Infra
                 p.ErrorDataReceived += (s, e) => { };
                 p.BeginOutputReadLine();
                 p.BeginErrorReadLine();
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { p.Kill(); } catch { } };
+                EventHandler encerrar = (s, e) => { try { p.Kill(); } catch { } };
+                AppDomain.CurrentDomain.ProcessExit += encerrar;
+                AppDomain.CurrentDomain.DomainUnload += encerrar;
                 for (int i = 0; i < 300 && !Responde(porta); i++) Thread.Sleep(100);
                 if (!Responde(porta)) throw new InvalidOperationException(projeto + " não respondeu na porta " + porta);
             }
@@ -75,7 +77,30 @@ namespace Beltaro.Testes.Infra
             var saida = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             if (p.ExitCode != 0) throw new InvalidOperationException("--criar-banco " + nome + ": " + saida + erro.Result);
+            // O banco antigo caiu com as conexões: as que estão no pool do SqlClient não servem mais.
+            System.Data.SqlClient.SqlConnection.ClearAllPools();
             return ConnectionString(nome);
+        }
+
+        /// <summary>Executa T-SQL no banco de teste pelo stand-in (dados de teste).</summary>
+        public static void Executar(string connectionString, string sql)
+        {
+            using (var con = new System.Data.SqlClient.SqlConnection(connectionString))
+            using (var cmd = new System.Data.SqlClient.SqlCommand(sql, con))
+            {
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+        }
+
+        public static object Valor(string connectionString, string sql)
+        {
+            using (var con = new System.Data.SqlClient.SqlConnection(connectionString))
+            using (var cmd = new System.Data.SqlClient.SqlCommand(sql, con))
+            {
+                con.Open();
+                return cmd.ExecuteScalar();
+            }
         }
 
         public static string ConnectionString(string banco)

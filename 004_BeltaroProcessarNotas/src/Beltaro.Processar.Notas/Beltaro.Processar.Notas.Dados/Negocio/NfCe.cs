@@ -573,5 +573,30 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                 }
             }
         }
+
+        public override System.Collections.Generic.IEnumerable<NotaDTO> GetAll()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override NotaDTO GetById(object id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Update(NotaDTO entity)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Delete(object id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Insert(NotaDTO entity)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -96,7 +96,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
             nota.XmlRetorno = consulta.ConsultaCompleta(xmlHeader, xmlConsultaNFe);
 
-            ValueCollection = XmlUtil.ConvertXmlToCollection(nota.XmlRetorno, "infProt");
+            ValueCollection = Beltaro.POS1985.BO.XmlData.ConvertXmlToCollection(nota.XmlRetorno, "infProt");
 
             #region SALVAR RETORNO DO XML
 
@@ -132,6 +132,31 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
             }
 
             #endregion
+        }
+
+        public override System.Collections.Generic.IEnumerable<NotaDTO> GetAll()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override NotaDTO GetById(object id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Update(NotaDTO entity)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Delete(object id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override bool Insert(NotaDTO entity)
+        {
+            throw new NotImplementedException();
         }
     }
 }

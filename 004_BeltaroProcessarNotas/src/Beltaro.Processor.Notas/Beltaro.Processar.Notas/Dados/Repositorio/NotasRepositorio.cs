@@ -12,6 +12,7 @@ using System.Linq;
 
 namespace Beltaro.Processar.Notas.Dados.Repositorio
 {
+    using Beltaro.Processar.Notas.Dados.DTO;
     public class NotasRepositorio : RepositorioBase<NotaDTO>, INotasRepositorio
     {
         public List<NotaDTO> ObterNotasPendentes()
