@@ -10,7 +10,7 @@ namespace Beltaro.Testes.BlocoX
     public class ArquivoConfiguracaoTests : IDisposable
     {
         // O BX.cfg fica ao lado da DLL do Bloco X, com o separador do Windows como o código o monta.
-        private static readonly string Cfg = Path.GetDirectoryName(typeof(Main).Assembly.Location) + "\\BX.cfg";
+        private static readonly string Cfg = LojaBlocoX.Cfg;
 
         public void Dispose() => File.Delete(Cfg);
 

@@ -24,9 +24,28 @@ namespace Beltaro.Testes.Infra
             return new X509Certificate2(CriarPfx(nomeComum), Senha, X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
         }
 
-        private static void Openssl(string dir, string argumentos)
+        /// <summary>
+        /// Instala o PFX no repositório "My" do usuário com a chave privada, como a instalação de um PFX no Windows
+        /// (no Mono: certmgr -add e -importKey), e devolve o certificado lido do repositório.
+        /// </summary>
+        public static X509Certificate2 Instalar(string pfx)
         {
-            var p = Process.Start(new ProcessStartInfo("openssl", argumentos)
+            var dir = Path.GetDirectoryName(pfx);
+            Executar("certmgr", dir, "-add -c -p " + Senha + " My \"" + pfx + "\"");
+            Executar("certmgr", dir, "-importKey -c -p " + Senha + " My \"" + pfx + "\"");
+            var thumbprint = new X509Certificate2(pfx, Senha).Thumbprint;
+            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.OpenExistingOnly);
+                return store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false)[0];
+            }
+        }
+
+        private static void Openssl(string dir, string argumentos) => Executar("openssl", dir, argumentos);
+
+        private static void Executar(string programa, string dir, string argumentos)
+        {
+            var p = Process.Start(new ProcessStartInfo(programa, argumentos)
             {
                 WorkingDirectory = dir,
                 UseShellExecute = false,
@@ -36,7 +55,7 @@ namespace Beltaro.Testes.Infra
             var erro = p.StandardError.ReadToEndAsync();
             p.StandardOutput.ReadToEnd();
             p.WaitForExit();
-            if (p.ExitCode != 0) throw new InvalidOperationException("openssl " + argumentos + ": " + erro.Result);
+            if (p.ExitCode != 0) throw new InvalidOperationException(programa + " " + argumentos + ": " + erro.Result);
         }
     }
 }

@@ -92,6 +92,7 @@ namespace Beltaro.BlocoX
 
                         objTable.BeginTran(true);
                         strSql = "UPDATE DBO.LJ_BLOCOX_XML SET XML_ARQUIVO = '" + EscaparSql(strSql) + "' WHERE ID_BLOCOX = " + objArquivo.ID_BLOCOX.ToString() + " AND CODIGO_FILIAL = '" + EscaparSql(objDA.strCodigoFilial) + "'";
+                        objTable.LoadUpdate(strSql, -1);
                     }
 
                     strSql = "UPDATE DBO.LJ_BLOCOX_CONTROLE_GERA_XML SET SITUACAO = 3 WHERE ID_BLOCOX = " + objArquivo.ID_BLOCOX + " AND CODIGO_FILIAL = '" + EscaparSql(objDA.strCodigoFilial) + "'";
