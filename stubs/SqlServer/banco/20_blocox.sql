@@ -340,6 +340,27 @@ $$;
 -- Funções e procedimentos chamados pelo código
 ------------------------------------------------------------------------------------------------
 
+-- Grava o XML gerado em LJ_BLOCOX_XML (novo ou substituindo o anterior, sem recibo) e põe o
+-- registro de controle em SITUACAO 2, sem retorno da SEFAZ nem recibo.
+CREATE FUNCTION dbo.fx_blocox_gravar_xml(v_id integer, v_filial varchar, v_xml xml)
+RETURNS void
+LANGUAGE plpgsql VOLATILE
+AS $$
+BEGIN
+    INSERT INTO dbo.lj_blocox_xml (id_blocox, codigo_filial, xml_arquivo, xml_recibo, data_para_transferencia)
+    VALUES (v_id, v_filial, '<?xml version="1.0" encoding="UTF-8"?>' || v_xml::text, NULL, localtimestamp)
+    ON CONFLICT (id_blocox, codigo_filial) DO UPDATE
+       SET xml_arquivo = EXCLUDED.xml_arquivo,
+           xml_recibo = NULL,
+           data_para_transferencia = EXCLUDED.data_para_transferencia;
+
+    UPDATE dbo.lj_blocox_controle_gera_xml c
+       SET situacao = 2, cod_ret_sefaz = NULL, cod_msg_ret_sefaz = NULL, msg_ret_sefaz = NULL,
+           recibo = NULL, data_para_transferencia = localtimestamp
+     WHERE c.id_blocox = v_id AND c.codigo_filial = v_filial;
+END;
+$$;
+
 -- DBO.FX_LJ_OBTER_ECNPJ_A1(@CodigoFilial): assunto do certificado A1 da loja, os parâmetros
 -- ECNPJ_A1_1 + ECNPJ_A1_2 + ECNPJ_A1_3 de PARAMETROS_LOJA ('' quando não há).
 CREATE FUNCTION dbo.fx_lj_obter_ecnpj_a1(codigo_filial varchar)
@@ -703,17 +724,7 @@ BEGIN
                         xmlelement(name "DescontosIssqn", round(coalesce(r_rz.total_desconto_issqn, 0), 2)),
                         xmlelement(name "AcrescimosIssqn", round(coalesce(r_rz.total_acrescimo_issqn, 0), 2)))))));
 
-    INSERT INTO dbo.lj_blocox_xml (id_blocox, codigo_filial, xml_arquivo, xml_recibo, data_para_transferencia)
-    VALUES (v_id, v_filial, '<?xml version="1.0" encoding="UTF-8"?>' || v_xml::text, NULL, localtimestamp)
-    ON CONFLICT (id_blocox, codigo_filial) DO UPDATE
-       SET xml_arquivo = EXCLUDED.xml_arquivo,
-           xml_recibo = NULL,
-           data_para_transferencia = EXCLUDED.data_para_transferencia;
-
-    UPDATE dbo.lj_blocox_controle_gera_xml c
-       SET situacao = 2, cod_ret_sefaz = NULL, cod_msg_ret_sefaz = NULL, msg_ret_sefaz = NULL,
-           recibo = NULL, data_para_transferencia = localtimestamp
-     WHERE c.id_blocox = v_id AND c.codigo_filial = v_filial;
+    PERFORM dbo.fx_blocox_gravar_xml(v_id, v_filial, v_xml);
 END;
 $$;
 
@@ -835,17 +846,7 @@ BEGIN
                 xmlelement(name "ValorTotal", round(v_total, 2)),
                 xmlelement(name "Produtos", v_itens))));
 
-    INSERT INTO dbo.lj_blocox_xml (id_blocox, codigo_filial, xml_arquivo, xml_recibo, data_para_transferencia)
-    VALUES (v_id, v_filial, '<?xml version="1.0" encoding="UTF-8"?>' || v_xml::text, NULL, localtimestamp)
-    ON CONFLICT (id_blocox, codigo_filial) DO UPDATE
-       SET xml_arquivo = EXCLUDED.xml_arquivo,
-           xml_recibo = NULL,
-           data_para_transferencia = EXCLUDED.data_para_transferencia;
-
-    UPDATE dbo.lj_blocox_controle_gera_xml c
-       SET situacao = 2, cod_ret_sefaz = NULL, cod_msg_ret_sefaz = NULL, msg_ret_sefaz = NULL,
-           recibo = NULL, data_para_transferencia = localtimestamp
-     WHERE c.id_blocox = v_id AND c.codigo_filial = v_filial;
+    PERFORM dbo.fx_blocox_gravar_xml(v_id, v_filial, v_xml);
 END;
 $$;
 

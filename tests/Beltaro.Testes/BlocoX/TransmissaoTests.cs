@@ -76,6 +76,10 @@ namespace Beltaro.Testes.BlocoX
             Assert.Equal("Recibo", Assert.Throws<Beltaro.BlocoX.Transmissao.PriviNia.Excecoes.NullParameterBlocoXException>(() => Servico(arquivo).ConsultarArquivo("")).ParamName);
             var erro = Assert.Throws<ArgumentException>(() => Servico(arquivo, new ParametrosServicoBlocoXdto()).TransmitirArquivo());
             Assert.Contains("UrlEnvio", erro.Message);
+            Assert.Throws<Beltaro.BlocoX.Transmissao.PriviNia.Excecoes.ValidateException>(() => Servico(arquivo, new ParametrosServicoBlocoXdto()).ValidarArquivo());
+            arquivo.Mensagem = "x";
+            Servico(arquivo).ValidarArquivo(); // homologação: valida localmente
+            Assert.Equal("", arquivo.Mensagem);
         }
 
         [Fact]
