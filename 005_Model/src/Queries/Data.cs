@@ -61,7 +61,7 @@ namespace Beltaro.ModuloRequisicaoExterna.Queries
                                             "                                                        TIPO_PEDIDO,\r\n" +
                                             "\t\t                                                LX_TIPO_PRE_VENDA,\r\n" +
                                             "\t\t                                                LOJA_PEDIDO.CODIGO_CLIENTE,\r\n" +
-                                            "\t\t                                                CV.CODIGO_CLIENTE AS CODIGO_CLIENTE_VAREJO\r\n" +
+                                            "\t\t                                                ISNULL(CV.CODIGO_CLIENTE, '') AS CODIGO_CLIENTE_VAREJO\r\n" +
                                             "                                                FROM LOJA_PEDIDO (NOLOCK)\r\n" +
                                             "\t\t\t\t\t\t\t\t\t\t\t\tLEFT JOIN CLIENTES_VAREJO CV (NOLOCK) ON CV.CODIGO_CLIENTE = LOJA_PEDIDO.CODIGO_CLIENTE\r\n" +
                                             "\t\t                                                WHERE CODIGO_FILIAL_ORIGEM = @codigoFilial AND\r\n" +
