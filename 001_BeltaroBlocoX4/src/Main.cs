@@ -398,6 +398,7 @@ namespace Beltaro.BlocoX
                 m_SInterrupt.Status = eInterrupStatus.SemSolicitacao;
                 //Armazentar parâmetros da solicitação
                 m_SInterrupt.IdArquivo = IdArquivo;
+                m_SInterrupt.Situacao = Situacao;
                 m_SInterrupt.NovoContextoProc = TipoProc;
                 m_SInterrupt.TipoArquivo = TipoProc == eTipoArquivo.EspecificoRZ || TipoProc == eTipoArquivo.SohRZ
                     ? eTipoArquivo.SohRZ

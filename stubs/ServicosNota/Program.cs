@@ -2,7 +2,7 @@
 // - porta N (padrão 18090): serviço de consulta de NF-e (ServicoConsulta.asmx, ConsultaCompleta, SOAP 1.1);
 // - porta N+1 (ou o 2º argumento; padrão 18091): serviço de NFC-e que a Beltaro.NFCe.FoxPro chama (JSON: CONSULTA, CANCELAMENTO, INUTILIZACAO).
 // As respostas saem da chave de acesso pedida: dígito verificador (módulo 11) válido = autorizada, inválido = rejeitada;
-// o serviço de NFC-e guarda os cancelamentos e inutilizações que recebe.
+// o serviço de NFC-e guarda os cancelamentos e inutilizações que recebe (recusa inutilizar um número autorizado).
 // Uso: dotnet ServicosNota.dll [portaNFe] [portaNFCe]
 using System.Collections.Concurrent;
 using System.Net;
@@ -124,6 +124,7 @@ static string Envelope(string corpo) =>
                     "CANCELADA" => new Retorno("218", "Rejeicao: NF-e ja esta cancelada na base de dados da SEFAZ", autorizacao, "R", chave, ""),
                     "INUTILIZADA" => new Retorno("206", "Rejeicao: NF-e ja esta inutilizada na Base de dados da SEFAZ", autorizacao, "R", chave, ""),
                     _ when operacao == "CANCELAMENTO" && autorizacao == "R" => estado.Recusar(new Retorno("217", "Rejeicao: NF-e nao consta na base de dados da SEFAZ", "R", "R", chave, "")),
+                    _ when operacao == "INUTILIZACAO" && autorizacao == "A" => estado.Recusar(new Retorno("241", "Rejeicao: Um numero da faixa ja foi utilizado", "A", "R", chave, "")),
                     _ when operacao == "CANCELAMENTO" => estado.Registrar("CANCELADA", new Retorno("135", "Evento registrado e vinculado a NF-e", "A", "A", chave, Protocolo(chave, 1))),
                     _ => estado.Registrar("INUTILIZADA", new Retorno("102", "Inutilizacao de numero homologado", autorizacao, "A", chave, Protocolo(chave, 2)))
                 },

@@ -9,16 +9,16 @@ namespace Beltaro.BlocoX
         {
             get
             {
-                return "IF NOT EXISTS(SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where getdate() between @data_ini_validade and DateAdd(day, 1, @data_fim_validade) AND INATIVO = 0) " +
+                return "IF NOT EXISTS(SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where CODIGO_FILIAL = @codigo_filial AND getdate() between DATA_INI_VALIDADE and DateAdd(day, 1, DATA_FIM_VALIDADE) AND INATIVO = 0) " +
                        "BEGIN " +
                        "INSERT INTO dbo.BLOCOX_CERTIFICADO_DIGITAL(CODIGO_FILIAL,                                            CERTIFICADO,                                            DATA_INI_VALIDADE,                                            DATA_FIM_VALIDADE,                                            INATIVO,                                            DATA_PARA_TRANSFERENCIA) VALUES" +
                                                                    "(@codigo_filial, @certificado, @data_ini_validade, @data_fim_validade, @inativo, getdate()) " +
-                       "SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where getdate() between @data_ini_validade and DateAdd(day, 1, @data_fim_validade) AND INATIVO = 0 " +
+                       "SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where CODIGO_FILIAL = @codigo_filial AND getdate() between DATA_INI_VALIDADE and DateAdd(day, 1, DATA_FIM_VALIDADE) AND INATIVO = 0 " +
                        "END " +
                        "ELSE " +
                        "BEGIN " +
-                       "UPDATE dbo.BLOCOX_CERTIFICADO_DIGITAL SET CODIGO_FILIAL = @codigo_filial, CERTIFICADO = @certificado, DATA_INI_VALIDADE = @data_ini_validade, DATA_FIM_VALIDADE = @data_fim_validade , INATIVO = @inativo, DATA_PARA_TRANSFERENCIA = getdate()  where getdate() between @data_ini_validade and DateAdd(day, 1, @data_fim_validade) AND INATIVO = 0  " +
-                       "SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where getdate() between @data_ini_validade and DateAdd(day, 1, @data_fim_validade) AND INATIVO = 0 " +
+                       "UPDATE dbo.BLOCOX_CERTIFICADO_DIGITAL SET CODIGO_FILIAL = @codigo_filial, CERTIFICADO = @certificado, DATA_INI_VALIDADE = @data_ini_validade, DATA_FIM_VALIDADE = @data_fim_validade , INATIVO = @inativo, DATA_PARA_TRANSFERENCIA = getdate()  where CODIGO_FILIAL = @codigo_filial AND getdate() between DATA_INI_VALIDADE and DateAdd(day, 1, DATA_FIM_VALIDADE) AND INATIVO = 0  " +
+                       "SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where CODIGO_FILIAL = @codigo_filial AND getdate() between DATA_INI_VALIDADE and DateAdd(day, 1, DATA_FIM_VALIDADE) AND INATIVO = 0 " +
                        "END ";
             }
         }

@@ -84,7 +84,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
             }
         }
 
-        private static void SetarCertificado(string rootPath)
+        public static void SetarCertificado(string rootPath)
         {
             try
             {
@@ -174,12 +174,12 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
                     {
                         if (strNome.ToUpper().Contains(strMaiuscula))
                         {
-                            strRetorno += strNome + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\n";
+                            strRetorno += strNome + "\r" + certificadoUsuario.NotBefore.ToString(FormatoData) + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\n";
                         }
                     }
                     else
                     {
-                        strRetorno += strNome + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\n";
+                        strRetorno += strNome + "\r" + certificadoUsuario.NotBefore.ToString(FormatoData) + "\r" + certificadoUsuario.NotAfter.ToString(FormatoData) + "\n";
                     }
                 }
 
@@ -205,14 +205,14 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
                     {
                         if (strNome.ToUpper().Contains(strMaiuscula) && !strRetorno.Contains(strNome))
                         {
-                            strRetorno += strNome + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\n";
+                            strRetorno += strNome + "\r" + certificadoComputador.NotBefore.ToString(FormatoData) + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\n";
                         }
                     }
                     else
                     {
                         if (!strRetorno.Contains(strNome))
                         {
-                            strRetorno += strNome + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\n";
+                            strRetorno += strNome + "\r" + certificadoComputador.NotBefore.ToString(FormatoData) + "\r" + certificadoComputador.NotAfter.ToString(FormatoData) + "\n";
                         }
                     }
                 }
@@ -367,7 +367,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
         {
             StringBuilder builder = new StringBuilder();
             builder.AppendLine("-----BEGIN CERTIFICATE-----");
-            builder.AppendLine(Convert.ToBase64String(cert.Export(X509ContentType.Pfx), Base64FormattingOptions.InsertLineBreaks));
+            builder.AppendLine(Convert.ToBase64String(cert.Export(X509ContentType.Cert), Base64FormattingOptions.InsertLineBreaks));
             builder.AppendLine("-----END CERTIFICATE-----");
             return builder.ToString();
         }

@@ -38,6 +38,7 @@ namespace Beltaro.Testes.BlocoX
             Assert.True(lido.CertDb);
             Assert.True(lido.DataIniBXValida);
             Assert.Equal(new DateTime(2024, 1, 1), lido.DataIniBX);
+            Assert.Equal("000001", lido.CodigoFilial);
             Assert.Equal(conexao, ConnectionStringUtil.GetConnectionString());
         }
 

@@ -43,11 +43,11 @@ namespace Beltaro.Testes.BlocoX
             for (int i = 0; i < 300 && main.AcaoAtual != 2; i++) System.Threading.Thread.Sleep(100);
         }
 
-        private void InserirCertificadoNoBanco()
+        private void InserirCertificadoNoBanco(string cripto = "0A1B2C3D4E5F60718293A4B5C6D7E8F9", int mesesDeValidade = 12)
         {
             Beltaro.BlocoX.Repositorio.CertificadoDigitalRepositorio.InserirCadeiaDeCertificadoNoBancoDeDados(new Beltaro.BlocoX.Models.CertificadoDigitalModel
             {
-                Codigo_filial = "000001", CertificadoCripto = "0A1B2C3D4E5F60718293A4B5C6D7E8F9", Data_ini_validade = DateTime.Today.AddDays(-1), Data_fim_validade = DateTime.Today.AddYears(1)
+                Codigo_filial = "000001", CertificadoCripto = cripto, Data_ini_validade = DateTime.Today.AddDays(-1), Data_fim_validade = DateTime.Today.AddMonths(mesesDeValidade)
             });
         }
 
@@ -165,6 +165,37 @@ namespace Beltaro.Testes.BlocoX
                 Assert.Equal(ativo.ID, CertificadoDigitalRepositorio.ObterListaCadeiaDeCertificados("000001", con, true).ID);
             }
             Assert.Throws<Exception>(() => CertificadoDigitalRepositorio.InserirCadeiaDeCertificadoNoBancoDeDados(new CertificadoDigitalModel()));
+
+            // Com dois ativos (o renovado tem outra validade), gravar de novo um deles não sobrescreve o outro.
+            InserirCertificadoNoBanco();
+            InserirCertificadoNoBanco("FFEEDDCCBBAA", 6);
+            InserirCertificadoNoBanco();
+            Assert.Equal(1, loja.Valor("SELECT COUNT(*) FROM BLOCOX_CERTIFICADO_DIGITAL WHERE INATIVO = 0 AND CERTIFICADO = 'FFEEDDCCBBAA'"));
+
+            // O certificado de outra filial entra sem tocar nos ativos desta.
+            using (var con = new System.Data.SqlClient.SqlConnection(loja.Cs))
+            {
+                var cmd = new System.Data.SqlClient.SqlCommand(Queries.InserirOuAtualizarCertificadoQuery, con);
+                cmd.Parameters.AddWithValue("@codigo_filial", "000002");
+                cmd.Parameters.AddWithValue("@certificado", "99AA");
+                cmd.Parameters.AddWithValue("@data_ini_validade", DateTime.Today.AddDays(-1));
+                cmd.Parameters.AddWithValue("@data_fim_validade", DateTime.Today.AddYears(1));
+                cmd.Parameters.AddWithValue("@inativo", false);
+                con.Open();
+                cmd.ExecuteNonQuery();
+            }
+            Assert.Equal(1, loja.Valor("SELECT COUNT(*) FROM BLOCOX_CERTIFICADO_DIGITAL WHERE CODIGO_FILIAL = '000002'"));
+            Assert.Equal(2, loja.Valor("SELECT COUNT(*) FROM BLOCOX_CERTIFICADO_DIGITAL WHERE CODIGO_FILIAL = '000001' AND INATIVO = 0"));
+        }
+
+        [Fact]
+        public void GetTableDevolveOErroDaConexaoComOBanco()
+        {
+            var acesso = new DadosAcesso { strUser = "sa", strPassword = "sa", strSource = "127.0.0.1," + Beltaro.Testes.Infra.Servicos.PortaSqlServer, strCatalog = "BANCO_INEXISTENTE" };
+            var tipo = typeof(Main).Assembly.GetType("Beltaro.BlocoX.GetTable");
+            var erro = Assert.Throws<System.Reflection.TargetInvocationException>(() =>
+                tipo.GetMethod("LoadSelect").Invoke(Activator.CreateInstance(tipo, acesso), new object[] { "SELECT 1", -1 })).InnerException;
+            Assert.IsType<System.Data.SqlClient.SqlException>(erro.InnerException);
         }
 
         [Fact]

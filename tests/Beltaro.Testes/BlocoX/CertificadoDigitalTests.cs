@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
@@ -35,6 +36,22 @@ namespace Beltaro.Testes.BlocoX
         }
 
         [Fact]
+        public void GerarCadeiaDeCertificadosGravaOCertificadoSemAChavePrivada()
+        {
+            var pfx = Certificados.CriarPfx("Loja Cadeia", ""); // PFX sem senha, com a chave privada
+            var cert = new X509Certificate2(pfx);
+            var arquivo = Path.GetDirectoryName(typeof(CertificadoDigital).Assembly.Location) + @"\Certificados\Certificado_" + DateTime.Now.ToString("yyyyMMdd") + ".txt";
+            File.Delete(arquivo);
+
+            CertificadoDigital.SetarCertificado(pfx);
+            new CertificadoDigital().GerarCadeiaDeCertificados();
+
+            var gravado = CertificadoDigital.RetornarCertificadoDigitalConvertidoDeBase64(File.ReadAllText(arquivo));
+            Assert.Equal(cert.Thumbprint, gravado.Thumbprint);
+            Assert.False(gravado.HasPrivateKey);
+        }
+
+        [Fact]
         public void ObterCertificadosEBuscarCertificadoAchamCertificadoDoRepositorioDoUsuario()
         {
             var nome = "Loja Repositorio " + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -49,7 +66,7 @@ namespace Beltaro.Testes.BlocoX
             try
             {
                 var lista = new Main().ObterCertificados(nome.ToLower(), false);
-                Assert.Contains(cert.Subject + "\r" + cert.NotAfter.ToString("dd/MM/yyyy HH:mm:ss"), lista);
+                Assert.Contains(cert.Subject + "\r" + cert.NotBefore.ToString("dd/MM/yyyy HH:mm:ss") + "\r" + cert.NotAfter.ToString("dd/MM/yyyy HH:mm:ss") + "\n", lista);
                 Assert.DoesNotContain(cert.Subject, new Main().ObterCertificados("outra loja", false));
                 Assert.Equal(cert.Thumbprint, CertificadoDigital.BuscarCertificado(cert.Subject).Thumbprint);
             }

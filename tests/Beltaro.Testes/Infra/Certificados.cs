@@ -10,12 +10,12 @@ namespace Beltaro.Testes.Infra
     {
         public const string Senha = "1234";
 
-        public static string CriarPfx(string nomeComum)
+        public static string CriarPfx(string nomeComum, string senha = Senha)
         {
             var dir = Path.Combine(Path.GetTempPath(), "beltaro-cert-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Openssl(dir, "req -x509 -newkey rsa:2048 -nodes -days 30 -keyout chave.pem -out cert.pem -subj \"/CN=" + nomeComum + "/O=Beltaro Testes\"");
-            Openssl(dir, "pkcs12 -export -legacy -in cert.pem -inkey chave.pem -out cert.pfx -passout pass:" + Senha);
+            Openssl(dir, "pkcs12 -export -legacy -in cert.pem -inkey chave.pem -out cert.pfx -passout pass:" + senha);
             return Path.Combine(dir, "cert.pfx");
         }
 

@@ -55,11 +55,12 @@ namespace Beltaro.Testes.Notas
             return corpo + (valida ? dv : (dv + 1) % 10);
         }
 
+        /// <summary>Nota pendente; o e-mail tem um "&amp;", que vai escapado no cabeçalho XML da consulta de NF-e.</summary>
         private static void Nota(string filial, int numero, string modelo, string chave, int status, string acao = null)
         {
             Servicos.Executar(banco.Value,
                 "INSERT INTO LOJA_NOTA_FISCAL (CODIGO_FILIAL, NF_NUMERO, SERIE_NF, NUMERO_MODELO_FISCAL, CHAVE_NFE, EMAIL_NFE, STATUS_NFE, LOG_STATUS_NFE, LJ_LX_ID_ACAO_PDV, EMISSAO) " +
-                $"VALUES ('{filial}', '{numero}', '1', '{modelo}', '{chave}', 'fiscal@loja.com.br', {status}, 0, {(acao == null ? "NULL" : "'" + acao + "'")}, GETDATE()); " +
+                $"VALUES ('{filial}', '{numero}', '1', '{modelo}', '{chave}', 'fiscal&vendas@loja.com.br', {status}, 0, {(acao == null ? "NULL" : "'" + acao + "'")}, GETDATE()); " +
                 $"INSERT INTO LJ_EDI_ARQUIVO (CHAVE_NFE, CODIGO_FILIAL, NF_NUMERO, SERIE_NF) VALUES ('{chave}', '{filial}', '{numero}', '1'); " +
                 $"INSERT INTO LOJA_VENDA (CODIGO_FILIAL, TICKET, DATA_VENDA, NF_NUMERO, SERIE_NF, VALOR_TOTAL, VENDA_CANCELADA) VALUES ('{filial}', 'T{numero}', GETDATE(), '{numero}', '1', 10, 0)");
         }
@@ -110,7 +111,8 @@ namespace Beltaro.Testes.Notas
             Nota("000001", 201, "65", Chave("65", 201, true), 1, "A");
             Nota("000001", 202, "65", Chave("65", 202, true), 1, "R");
             Nota("000001", 203, "65", nfceCancelar, 40, "C");
-            Nota("000001", 204, "65", Chave("65", 204, true), 50, "I");
+            Nota("000001", 204, "65", Chave("65", 204, false), 50, "I");
+            Nota("000001", 206, "65", Chave("65", 206, true), 50, "I");
             Nota("000001", 205, "65", Chave("65", 205, false), 1, "A");
 
             Executar("000001");
@@ -134,12 +136,14 @@ namespace Beltaro.Testes.Notas
             Assert.True(Logou("000001", 203, "LX_AGENDAMENTO_CANCELAMENTO_NFCE_SEFAZ"));
             Assert.Equal("50/0", Status("000001", 204));
             Assert.True(Logou("000001", 204, "LX_AGENDAMENTO_INUTILIZACAO_NFCE_SEFAZ"));
+            Assert.Equal("", Valor("SELECT ISNULL(E.ULT_STATUS_RET_CONSULTA, '') FROM LJ_EDI_ARQUIVO E WHERE E.NF_NUMERO = '206'")); // autorizada: não se pede a inutilização
 
             Executar("000001");
 
             Assert.Equal("49/1", Status("000001", 203));
             Assert.True(Logou("000001", 203, "LX_PROTOCOLO_CANCELAMENTO_NFCE_SEFAZ"));
             Assert.Equal("59/1", Status("000001", 204));
+            Assert.Equal("50/0", Status("000001", 206));
             Assert.True(Logou("000001", 204, "LX_PROTOCOLO_INUTILIZACAO_NFCE_SEFAZ"));
             Assert.StartsWith("QUEBRA NA SEQUENCIA", Valor("SELECT MOTIVO_CANCELAMENTO_NFE FROM LOJA_NOTA_FISCAL WHERE NF_NUMERO = '204'"));
             Assert.Equal("2", Valor("SELECT COUNT(*) FROM LOJA_VENDA WHERE CODIGO_FILIAL = '000001' AND VENDA_CANCELADA = 1"));

@@ -27,7 +27,7 @@ namespace Beltaro.BlocoX
         /// <summary>
         /// Cria conexão com base nas informações da classe DadosDeAcesso.
         /// </summary>
-        /// <returns>Conexão instaciada e aberta. Caso erro retorna null.</returns>
+        /// <returns>Conexão instaciada e aberta. Caso erro lança exceção com o erro da conexão.</returns>
         private SqlConnection CriarConexao()
         {
             try
@@ -39,9 +39,10 @@ namespace Beltaro.BlocoX
 
                 return objCnx;
             }
-            catch (Exception ex) { }
-
-            return null;
+            catch (Exception ex)
+            {
+                throw new Exception("CriarConexao() " + ex.Message, ex);
+            }
         }
 
         /// <summary>

@@ -482,7 +482,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
             if (nota.Lj_lx_id_acao_pdv.Trim() == "I")
             {
                 var msg = $"Retorno da nota {retornoNfCe.Autorizacao}" + $"Status: {retornoNfCe.cStat} Motivo: {retornoNfCe.xMotivo}";
-                if (retornoNfCe.cStat.Trim() == "100" || retornoNfCe.cStat.Trim() == "150")
+                if (retornoNfCe.cStat.Trim() != "100" && retornoNfCe.cStat.Trim() != "150" && retornoNfCe.CancInut.Trim() == "")
                 {
                     if (InutilizarNfce(nota) != null)
                     {

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 
 namespace Beltaro.Processar.Notas.Dados.Repositorio
 {
@@ -15,14 +16,14 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             var node = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?> " +
                     "<Cabecalho xmlns=\"http://www.beltaro.com.br/nfe\">" +
                     "<DadosCabecalho>" +
-                    "<Usuario>" + usuario + "</Usuario>" +
-                    "<Senha>" + senha + "</Senha>" +
+                    "<Usuario>" + SecurityElement.Escape(usuario) + "</Usuario>" +
+                    "<Senha>" + SecurityElement.Escape(senha) + "</Senha>" +
                     "<ChaveNFe>" + chaveNfe + "</ChaveNFe>" +
                     "<CNPJEmitente>" + cnpj + "</CNPJEmitente>" +
                     "</DadosCabecalho>" +
                     "<DadosEntrega>" +
                     "<protocolo>Email</protocolo>" +
-                    "<endereco>" + emailNfe + "</endereco>" +
+                    "<endereco>" + SecurityElement.Escape(emailNfe) + "</endereco>" +
                     "<porta>25</porta>" +
                     "<usuario></usuario>" +
                     "<senha></senha>" +

@@ -48,7 +48,7 @@ namespace Beltaro.BlocoX.Repositorio
                         "END " +
                         "ELSE " +
                         "BEGIN " +
-                        "UPDATE dbo.BLOCOX_CERTIFICADO_DIGITAL SET CODIGO_FILIAL = @codigo_filial, CERTIFICADO = @certificado, DATA_INI_VALIDADE = @data_ini_validade, DATA_FIM_VALIDADE = @data_fim_validade , INATIVO = @inativo, DATA_PARA_TRANSFERENCIA = getdate()  where getdate() between @data_ini_validade and DateAdd(day,1, @data_fim_validade) AND INATIVO = 0  and CODIGO_FILIAL = @codigo_filial " +
+                        "UPDATE dbo.BLOCOX_CERTIFICADO_DIGITAL SET CODIGO_FILIAL = @codigo_filial, CERTIFICADO = @certificado, DATA_INI_VALIDADE = @data_ini_validade, DATA_FIM_VALIDADE = @data_fim_validade , INATIVO = @inativo, DATA_PARA_TRANSFERENCIA = getdate()  where DATA_INI_VALIDADE = @data_ini_validade AND DATA_FIM_VALIDADE = @data_fim_validade AND INATIVO = 0  and CODIGO_FILIAL = @codigo_filial " +
                         "SELECT TOP 1 * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where getdate() between @data_ini_validade and DateAdd(day, 1, @data_fim_validade ) AND INATIVO = 0 and CODIGO_FILIAL = @codigo_filial " +
                         "END ", sqlCon);
 

@@ -605,7 +605,12 @@ namespace Beltaro.BlocoX
 
             if (configFile.DataIniBXValida)
             {
-                strConteudo = strConteudo + cstDataIniBX + configFile.DataIniBX.ToString("yyyyMMdd");
+                strConteudo = strConteudo + cstDataIniBX + configFile.DataIniBX.ToString("yyyyMMdd") + cstCRLF;
+            }
+
+            if (configFile.CodigoFilial.Length > 0)
+            {
+                strConteudo = strConteudo + cstCodigoFilial + configFile.CodigoFilial;
             }
             //gravar no arquivo somente se tiver algo no conteudo
             if (strConteudo.Length > 0)
@@ -613,11 +618,6 @@ namespace Beltaro.BlocoX
                 System.IO.File.WriteAllText(strArquivo, strConteudo);
             }
 
-
-            if (configFile.CodigoFilial.Length > 0)
-            {
-                strConteudo = strConteudo + cstCodigoFilial + configFile.CodigoFilial;
-            }
          }
 
         public void Ler()
