@@ -28,7 +28,7 @@ namespace Beltaro.Testes.BlocoX
         {
             Servicos.Garantir("SefBlocoX", PortaSef);
             Cs = Servicos.CriarBanco("BLOCOX_TESTE");
-            Certificado = Certificados.Instalar(Certificados.CriarPfx("LOJA CENTRO LTDA " + Guid.NewGuid().ToString("N").Substring(0, 6)));
+            Certificado = Certificados.Instalar("LOJA CENTRO LTDA " + Guid.NewGuid().ToString("N").Substring(0, 6));
             var url = "http://127.0.0.1:" + PortaSef + "/wsDfeSiv/Recepcao.asmx";
             Servicos.Executar(Cs,
                 "INSERT INTO FILIAIS (FILIAL, MATRIZ, CGC_CPF, EMPRESA, REDE_LOJAS) VALUES ('LOJA CENTRO', 'LOJA CENTRO', '12345678000195', '1', '01') " +

@@ -25,19 +25,26 @@ namespace Beltaro.Testes.Infra
         }
 
         /// <summary>
-        /// Instala o PFX no repositório "My" do usuário com a chave privada, como a instalação de um PFX no Windows
+        /// Cria um PFX e o instala no repositório "My" do usuário com a chave privada, como a instalação de um PFX no Windows
         /// (no Mono: certmgr -add e -importKey), e devolve o certificado lido do repositório.
+        /// O Mono (btls) não associa ao certificado do repositório uma chave com parâmetro iniciado por zero; nesse caso cria outro.
         /// </summary>
-        public static X509Certificate2 Instalar(string pfx)
+        public static X509Certificate2 Instalar(string nomeComum)
         {
-            var dir = Path.GetDirectoryName(pfx);
-            Executar("certmgr", dir, "-add -c -p " + Senha + " My \"" + pfx + "\"");
-            Executar("certmgr", dir, "-importKey -c -p " + Senha + " My \"" + pfx + "\"");
-            var thumbprint = new X509Certificate2(pfx, Senha).Thumbprint;
-            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            while (true)
             {
-                store.Open(OpenFlags.OpenExistingOnly);
-                return store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false)[0];
+                var pfx = CriarPfx(nomeComum);
+                var dir = Path.GetDirectoryName(pfx);
+                Executar("certmgr", dir, "-add -c -p " + Senha + " My \"" + pfx + "\"");
+                Executar("certmgr", dir, "-importKey -c -p " + Senha + " My \"" + pfx + "\"");
+                var thumbprint = new X509Certificate2(pfx, Senha).Thumbprint;
+                using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+                {
+                    store.Open(OpenFlags.ReadWrite);
+                    var cert = store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false)[0];
+                    if (cert.HasPrivateKey) return cert;
+                    store.Remove(cert);
+                }
             }
         }
 
