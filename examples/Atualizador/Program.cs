@@ -1,4 +1,4 @@
-// Exemplo: a parte do programa atualizador do PDV que usa os objetos de negócio (003).
+// Exemplo: a parte do programa atualizador do PDV que usa os objetos de negócio (Beltaro.POS1985.BO).
 // Uso: mono Atualizador.exe <AppName> <senha do banco>
 // Lê do registro (HKCU\Software\Beltaro Sistemas\<AppName>) o que a instalação do PDV gravou:
 // "Default directory", "Server", "Windows authentication", "User name", "Database", "Código da loja", "Terminal".

@@ -1,4 +1,4 @@
-// Exemplo: a parte do programa de PDV que usa o Bloco X (001).
+// Exemplo: a parte do programa de PDV que usa o Bloco X (Beltaro.BlocoX).
 // Uso: mono BlocoX.exe <servidor> <banco> <usuário> <senha> <código da filial> <terminal> <equipamento> <pasta>
 //                      <assunto do certificado da loja> <início do Bloco X yyyyMMdd> [segundos de espera]
 using System;

@@ -1,4 +1,4 @@
-// Exemplo: a parte do programa chamador do módulo de requisição externa (005).
+// Exemplo: a parte do programa chamador do módulo de requisição externa (Beltaro.ModuloRequisicaoExterna).
 // Uso: mono RequisicaoExterna.exe "<string de conexão>" <código da filial> <pedido> <valor da RE> <origem M|I|O>
 using System;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// Substitui a biblioteca Beltaro.NFCe.FoxPro do fabricante (não distribuída), só com o que 004_BeltaroProcessarNotas chama:
+// Substitui a biblioteca Beltaro.NFCe.FoxPro do fabricante (não distribuída), só com o que Beltaro.Processar.Notas chama:
 // FromImpressaoNFCe monta o pedido (StrJson) com a nota lida no banco da loja; Consulta/Cancela/Inutiliza o enviam
 // por POST à URL recebida e devolvem o RetornoNFCe lido da resposta (StrJsonRetorn).
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in dos serviços externos de nota usados por 004_BeltaroProcessarNotas:
+// Stand-in dos serviços externos de nota usados por Beltaro.Processar.Notas:
 // - porta N (padrão 18090): serviço de consulta de NF-e (ServicoConsulta.asmx, ConsultaCompleta, SOAP 1.1);
 // - porta N+1 (ou o 2º argumento; padrão 18091): serviço de NFC-e que a Beltaro.NFCe.FoxPro chama (JSON: CONSULTA, CANCELAMENTO, INUTILIZACAO).
 // As respostas saem da chave de acesso pedida: dígito verificador (módulo 11) válido = autorizada, inválido = rejeitada;

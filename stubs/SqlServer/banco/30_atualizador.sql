@@ -1,4 +1,4 @@
--- Stand-in do SQL Server (stubs/SqlServer): objetos do banco da loja lidos pelo atualizador do PDV (003).
+-- Stand-in do SQL Server (stubs/SqlServer): objetos do banco da loja lidos pelo atualizador do PDV (Beltaro.POS1985.BO).
 SET search_path = dbo, public;
 
 -- Parâmetros vigentes para a loja e o terminal: o valor do terminal, senão o da loja, senão o geral.

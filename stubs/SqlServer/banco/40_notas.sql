@@ -1,5 +1,5 @@
 -- Stand-in do SQL Server (stubs/SqlServer): banco da loja no PostgreSQL.
--- Parte deste banco: os objetos que 004_BeltaroProcessarNotas lê e chama (notas fiscais da loja, arquivos EDI,
+-- Parte deste banco: os objetos que Beltaro.Processar.Notas lê e chama (notas fiscais da loja, arquivos EDI,
 -- retornos da SEFAZ, log, a view de parâmetros da loja e do terminal e os procedimentos LX_*).
 -- Convenções: esquema dbo, nomes em minúsculas sem aspas; procedimentos T-SQL são funções do dbo cujos
 -- parâmetros são os nomes T-SQL sem @ em minúsculas; BIT -> dbo.bit.

@@ -1,4 +1,4 @@
--- Stand-in do SQL Server (stubs/SqlServer): objetos do banco da loja usados pelo módulo de requisição externa (005).
+-- Stand-in do SQL Server (stubs/SqlServer): objetos do banco da loja usados pelo módulo de requisição externa (Beltaro.ModuloRequisicaoExterna).
 SET search_path = dbo, public;
 
 CREATE TABLE dbo.clientes_varejo (
