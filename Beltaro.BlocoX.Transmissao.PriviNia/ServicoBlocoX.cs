@@ -22,7 +22,6 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia
         public ServicoBlocoX(ParametrosConfigBlocoX parametrosConfigBlocoX,
             ParametrosServicoBlocoXdto objParamSvrBXdto)
         {
-            var codigoFilial = parametrosConfigBlocoX.CodigoFilial;
             _arquivoBlocoX = parametrosConfigBlocoX.BlocoX;
             _parametrosDto = objParamSvrBXdto;
             _tipoAmbiente = objParamSvrBXdto.TipoAmbiente;

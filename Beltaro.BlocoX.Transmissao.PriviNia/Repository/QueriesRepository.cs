@@ -4,12 +4,11 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Repository
     {
         public static string QueriesBuscaUrlBlocoX()
         {
-            string query = "select url_envio ,URL_CONSULTA from dbo.lx_config_blocox ";
-            return query;
+            return "select url_envio ,URL_CONSULTA from dbo.lx_config_blocox ";
         }
         public static string QuerieBuscarParametrosBlocoX()
         {
-            var query = "SELECT CONFIG_BLOCOX.URL_ENVIO, CONFIG_BLOCOX.URL_CONSULTA, CLIFOR.CGC_CPF, " +
+            return "SELECT CONFIG_BLOCOX.URL_ENVIO, CONFIG_BLOCOX.URL_CONSULTA, CLIFOR.CGC_CPF, " +
                 " ISNULL(PL1.VALOR_ATUAL, '') + ISNULL(PL2.VALOR_ATUAL, '') + ISNULL(PL3.VALOR_ATUAL, '') AS CERT_SUBJECT , CONFIG_BLOCOX.UF as UF" +
                 " FROM DBO.LOJAS_VAREJO (NOLOCK) LOJA " +
                 " INNER JOIN DBO.CADASTRO_CLI_FOR(NOLOCK) CLIFOR " +
@@ -23,7 +22,6 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Repository
                 " LEFT JOIN PARAMETROS_LOJA PL3 " +
                 " ON LOJA.CODIGO_FILIAL = PL3.CODIGO_FILIAL AND PL3.PARAMETRO = 'ECNPJ_A1_3' " +
                 " WHERE LOJA.CODIGO_FILIAL = @CodigoFilial AND CONFIG_BLOCOX.INATIVO = 0 ";
-            return query;
         }
         public static string InserirOuAtualizarCertificadoQuery =>
                     "IF NOT EXISTS(SELECT * FROM dbo.BLOCOX_CERTIFICADO_DIGITAL where SerialNumber = @SerialNumber) " +

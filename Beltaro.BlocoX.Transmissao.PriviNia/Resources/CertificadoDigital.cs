@@ -337,9 +337,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
         {
             try
             {
-                var retorno = Find(strFiltro.ToUpper(), StoreLocation.CurrentUser) ?? Find(strFiltro.ToUpper(), StoreLocation.LocalMachine);
-
-                return retorno;
+                return Find(strFiltro.ToUpper(), StoreLocation.CurrentUser) ?? Find(strFiltro.ToUpper(), StoreLocation.LocalMachine);
             }
             catch (Exception)
             {

@@ -170,7 +170,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
 
                                 try
                                 {
-                                    var cod = Convert.ToInt64(valor);
+                                    Convert.ToInt64(valor);
                                     CodMensagem = valor;
                                 }
                                 catch

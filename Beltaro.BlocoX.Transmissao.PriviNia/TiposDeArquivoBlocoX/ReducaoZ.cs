@@ -178,9 +178,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
 
         public byte[] ZiparXml()
         {
-            string nomeArquivo = RetornarNomeArquivo();
-
-            return Auxiliar.CompactarArquivo(nomeArquivo);
+            return Auxiliar.CompactarArquivo(RetornarNomeArquivo());
         }
 
         private string RetornarNomeArquivo()
