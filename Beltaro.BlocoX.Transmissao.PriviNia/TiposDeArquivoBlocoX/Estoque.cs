@@ -37,7 +37,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
         #endregion
 
         #region PropriedadesPrivadas
-        private XmlDocument XmlReponse { get; set; }
+        private XmlDocument XmlResponse { get; set; }
         #endregion
 
         #region PropriedadesCalculadas
@@ -152,7 +152,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
             SituacaoProcessamentoDescricao = "";
             try
             {
-                XmlReponse = XmlUtil.LoadXmlResponse(response);
+                XmlResponse = XmlUtil.LoadXmlResponse(response);
                 if (ExisteTagInformada("Mensagem") && ExisteConteudoNaTagInformada("Mensagem"))
                 {
                     Mensagem = RetornaValorDaTagInformada("Mensagem");
@@ -220,15 +220,15 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
 
         private bool ExisteTagInformada(string tagName)
         {
-            return XmlReponse.GetElementsByTagName(tagName).Count > 0;
+            return XmlResponse.GetElementsByTagName(tagName).Count > 0;
         }
         private bool ExisteConteudoNaTagInformada(string tagName)
         {
-            return !string.IsNullOrEmpty(XmlReponse.GetElementsByTagName(tagName)[0].InnerText);
+            return !string.IsNullOrEmpty(XmlResponse.GetElementsByTagName(tagName)[0].InnerText);
         }
         private string RetornaValorDaTagInformada(string tagName)
         {
-            return XmlReponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
+            return XmlResponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
     {
         #region Atributos
         private CertificadoDigital certificadoDigital;
-        private XmlDocument XmlReponse { get; set; }
+        private XmlDocument XmlResponse { get; set; }
 
         public DateTime DataReferencia { get; set; }
         public string XmlEnvio { get; set; }
@@ -87,7 +87,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
 
             try
             {
-                this.XmlReponse = XmlUtil.LoadXmlResponse(response);
+                this.XmlResponse = XmlUtil.LoadXmlResponse(response);
 
                 #region ...capturando valores...
 
@@ -187,11 +187,11 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
         }
 
         #region Métodos utilizados no método ConvertResponseToProperty
-        private bool ExisteTagInformada(string tagName) => this.XmlReponse.GetElementsByTagName(tagName).Count > 0;
+        private bool ExisteTagInformada(string tagName) => this.XmlResponse.GetElementsByTagName(tagName).Count > 0;
 
-        private bool ExisteConteudoNaTagInformada(string tagName) => !string.IsNullOrEmpty(this.XmlReponse.GetElementsByTagName(tagName)[0].InnerText);
+        private bool ExisteConteudoNaTagInformada(string tagName) => !string.IsNullOrEmpty(this.XmlResponse.GetElementsByTagName(tagName)[0].InnerText);
 
-        private string RetornaValorDaTagInformada(string tagName) => this.XmlReponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
+        private string RetornaValorDaTagInformada(string tagName) => this.XmlResponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
 
         #endregion
     }

@@ -6,19 +6,19 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Util
 {
     public class XmlUtil
     {
-        public static bool ExisteTagInformada(XmlDocument xmlReponse, string tagName)
+        public static bool ExisteTagInformada(XmlDocument xmlResponse, string tagName)
         {
-            return xmlReponse.GetElementsByTagName(tagName).Count > 0;
+            return xmlResponse.GetElementsByTagName(tagName).Count > 0;
         }
 
-        public static bool ExisteConteudoNaTagInformada(XmlDocument xmlReponse, string tagName)
+        public static bool ExisteConteudoNaTagInformada(XmlDocument xmlResponse, string tagName)
         {
-            return !string.IsNullOrEmpty(xmlReponse.GetElementsByTagName(tagName)[0]?.InnerText);
+            return !string.IsNullOrEmpty(xmlResponse.GetElementsByTagName(tagName)[0]?.InnerText);
         }
 
-        public static string RetornaValorDaTagInformada(XmlDocument xmlReponse, string tagName)
+        public static string RetornaValorDaTagInformada(XmlDocument xmlResponse, string tagName)
         {
-            return xmlReponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
+            return xmlResponse.GetElementsByTagName(tagName)[0].InnerText.Trim();
         }
 
         public static XmlDocument LoadXmlResponse(string response)
