@@ -158,10 +158,10 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
     public partial class EnviarResponse
     {
 
-        private EnviarResonseBody returnField;
+        private EnviarResponseBody returnField;
         /// <remarks/>
         [System.ServiceModel.MessageBodyMemberAttribute(Name="EnviarResponse", Namespace="http://webservice.ecf.tributos.sef.sc.gov.br", Order=0)]
-        public EnviarResonseBody Body
+        public EnviarResponseBody Body
         {
             get
             {
@@ -180,15 +180,15 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.WebServiceBlocoX
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="http://webservice.ecf.tributos.sef.sc.gov.br")]
-    public partial class EnviarResonseBody
+    public partial class EnviarResponseBody
     {
         private string EnviarResultField;
 
-        public EnviarResonseBody()
+        public EnviarResponseBody()
         {
         }
 
-        public EnviarResonseBody(string EnviarResult)
+        public EnviarResponseBody(string EnviarResult)
         {
             this.EnviarResultField = EnviarResult;
         }
