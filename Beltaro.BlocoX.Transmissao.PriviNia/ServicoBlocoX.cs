@@ -103,22 +103,22 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia
             string RetStr = RespOriginal;
             if (NovaResposta.Length > 0)
             {
-                string S = RespOriginal.ToUpper();
+                string RespMaiuscula = RespOriginal.ToUpper();
 
-                int i1, i2;
-                string ur = "";
+                int PosIniRecibo, PosFimRecibo;
+                string ReciboOriginal = "";
 
-                i1 = S.IndexOf("<RECIBO>");
-                i2 = S.IndexOf("</RECIBO>");
-                if ((i1 >= 0) && (i2 >= 0))
+                PosIniRecibo = RespMaiuscula.IndexOf("<RECIBO>");
+                PosFimRecibo = RespMaiuscula.IndexOf("</RECIBO>");
+                if ((PosIniRecibo >= 0) && (PosFimRecibo >= 0))
                 {
                     string SubS = "<Recibo>" +
                                   "aabbccdd-eeff-0011-2233-445566778899" +
                                   "</Recibo>";
-                    ur = RetStr.Substring(i1, i2 + 9 - i1);
+                    ReciboOriginal = RetStr.Substring(PosIniRecibo, PosFimRecibo + 9 - PosIniRecibo);
                     if (!TrocarRecibo)
                     {
-                        SubS = ur;
+                        SubS = ReciboOriginal;
                     }
                     RetStr = NovaResposta.Replace("<Recibo></Recibo>", SubS);
                 }
