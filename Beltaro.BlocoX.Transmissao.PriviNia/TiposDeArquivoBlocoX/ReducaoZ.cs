@@ -58,8 +58,8 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.TiposDeArquivoBlocoX
 
         public string EnviarArquivo(string cnpjEmpresa, byte[] xmlZipado)
         {
-            var recibo = new EnviarRequest(new EnviarRequestBody(xmlZipado));
-            return RecepcaoArquivoBlocoX.Enviar(recibo).Body.EnviarResult;
+            var request = new EnviarRequest(new EnviarRequestBody(xmlZipado));
+            return RecepcaoArquivoBlocoX.Enviar(request).Body.EnviarResult;
         }
 
         public string ConsultarArquivo(string recibo)
