@@ -339,7 +339,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                     case "CPC":
                         if (NotasRepositorio.AtualizarStatusCancelamento(nota, retornoNfCe))
                         {
-                            NotasRepositorio.ExecLxCancelIncoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
+                            NotasRepositorio.ExecLxCancelInvoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
                             msgFoxpro = $"{retornoNfCe.cStat} - {retornoNfCe.xMotivo}";
                             LogDto = new DTO.LogDTO {
                                 XMLProcedureGravar = "LX_RECEBIMENTO_PROTOCOLO_NFCE_SEFAZ",
@@ -416,7 +416,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
                         if (NotasRepositorio.AtualizarStatusCancelamento(nota, retornoNfCe))
                         {
-                            NotasRepositorio.ExecLxCancelIncoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
+                            NotasRepositorio.ExecLxCancelInvoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
 
                             LogDto = new DTO.LogDTO {
                                 XMLProcedureGravar = "LX_PROTOCOLO_CANCELAMENTO_NFCE_SEFAZ",
@@ -512,7 +512,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                     case "A":
                         if (NotasRepositorio.AtualizarStatusInutilizacao(nota, retornoNfCe))
                         {
-                            NotasRepositorio.ExecLxCancelIncoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
+                            NotasRepositorio.ExecLxCancelInvoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
 
                             LogDto = new DTO.LogDTO {
                                 XMLProcedureGravar = "LX_PROTOCOLO_INUTILIZACAO_NFCE_SEFAZ",

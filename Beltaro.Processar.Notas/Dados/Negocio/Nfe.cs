@@ -74,7 +74,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
             var urlConsulta = $"http://{Parametros.IpWsNfe}:{Parametros.PortaIpWsNfe}/ServicoConsulta.asmx";
 
-            var xmlHeader = XmlRepositorio.XmLheader(nota.Chave_Nfe, nota.Email_Nfe, "", "");
+            var xmlHeader = XmlRepositorio.XmlHeader(nota.Chave_Nfe, nota.Email_Nfe, "", "");
 
             var xmlConsultaNFe = XmlRepositorio.XmlConsulta(nota.Chave_Nfe);
 

@@ -237,7 +237,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                     parameters.Add("@Codigo_filial", notaDto.Codigo_filial);
                     parameters.Add("@Nf_numero", notaDto.Nf_numero);
                     parameters.Add("@Serie_Nf", notaDto.Serie_Nf);
-                    return connection.Execute(Queries.QueryAtualizaStatusInutillzacao(), parameters) > 0;
+                    return connection.Execute(Queries.QueryAtualizaStatusInutilizacao(), parameters) > 0;
                 }
             }
             else
@@ -339,7 +339,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             }
         }
 
-        public bool ExecLxCancelIncoice(NotaStatus notaStatus)
+        public bool ExecLxCancelInvoice(NotaStatus notaStatus)
         {
             if (notaStatus == null) return false;
 

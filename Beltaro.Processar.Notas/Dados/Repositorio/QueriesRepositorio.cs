@@ -54,7 +54,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                    "WHERE CODIGO_FILIAL = @Codigo_filial AND NF_NUMERO = @Nf_numero AND SERIE_NF = @Serie_Nf";
         }
 
-        public string QueryAtualizaStatusInutillzacao()
+        public string QueryAtualizaStatusInutilizacao()
         {
             return "UPDATE LOJA_NOTA_FISCAL SET STATUS_NFE = 59, LOG_STATUS_NFE = 0, NOTA_CANCELADA = 1, MOTIVO_CANCELAMENTO_NFE = @MotivoCanc, PROTOCOLO_CANCELAMENTO_NFE = @nProt, DATA_CANCELAMENTO_NFE = CAST(@strDhRetorno AS DATETIME) " +
                    "WHERE CODIGO_FILIAL = @Codigo_filial AND NF_NUMERO = @Nf_numero AND SERIE_NF = @Serie_Nf";

@@ -6,7 +6,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
     public class XmlRepositorio
     {
 
-        public static string XmLheader(string chaveNfe, string emailNfe, string usuario = "", string senha = "")
+        public static string XmlHeader(string chaveNfe, string emailNfe, string usuario = "", string senha = "")
         {
             if (usuario == null)
                 throw new ArgumentNullException(nameof(usuario));
