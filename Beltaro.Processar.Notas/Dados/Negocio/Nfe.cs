@@ -78,7 +78,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
             var xmlConsultaNFe = XmlRepositorio.XmlConsulta(nota.Chave_Nfe);
 
-            var resultado = new BasicHttpBinding
+            var binding = new BasicHttpBinding
             {
                 Name = "ConsultaNfe",
                 Security =
@@ -90,7 +90,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
             var end = new EndpointAddress(urlConsulta);
 
             // Envia o xml para a receita
-            var consulta = new ServicoConsultaSoapClient(resultado, end);
+            var consulta = new ServicoConsultaSoapClient(binding, end);
 
             consulta.Endpoint.Name = "ServicoNfe";
 

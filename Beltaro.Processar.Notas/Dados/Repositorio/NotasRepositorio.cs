@@ -150,11 +150,11 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             }
         }
 
-        public bool AtualizarStatusAutorizacao(NotaDTO notaDto, object obj)
+        public bool AtualizarStatusAutorizacao(NotaDTO notaDto, object objRetorno)
         {
-            if (obj != null && notaDto != null)
+            if (objRetorno != null && notaDto != null)
             {
-                RetornoNFCe retorno = (RetornoNFCe)obj;
+                RetornoNFCe retorno = (RetornoNFCe)objRetorno;
                 var numProt = retorno.nProt;
                 var data = DateTime.Parse(retorno.dhRetorno.Substring(0, 19), CultureInfo.InvariantCulture);
                 var strDhRetorno = data.ToString("yyyy'-'MM'-'dd HH':'mm':'ss");
@@ -174,11 +174,11 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                 return false;
             }
         }
-        public bool AtualizarStatusCancelamento(NotaDTO notaDto, object obj)
+        public bool AtualizarStatusCancelamento(NotaDTO notaDto, object objRetorno)
         {
-            if (obj != null && notaDto != null)
+            if (objRetorno != null && notaDto != null)
             {
-                RetornoNFCe retorno = (RetornoNFCe)obj;
+                RetornoNFCe retorno = (RetornoNFCe)objRetorno;
                 var numProt = retorno.nProt;
                 var data = DateTime.Parse(retorno.dhRetorno.Substring(0, 19), CultureInfo.InvariantCulture);
                 var strDhRetorno = data.ToString("yyyy'-'MM'-'dd HH':'mm':'ss");
@@ -219,11 +219,11 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             }
         }
 
-        public bool AtualizarStatusInutilizacao(NotaDTO notaDto, object obj)
+        public bool AtualizarStatusInutilizacao(NotaDTO notaDto, object objRetorno)
         {
-            if (obj != null && notaDto != null)
+            if (objRetorno != null && notaDto != null)
             {
-                RetornoNFCe retorno = (RetornoNFCe)obj;
+                RetornoNFCe retorno = (RetornoNFCe)objRetorno;
                 var numProt = retorno.nProt;
                 var data = DateTime.Parse(retorno.dhRetorno.Substring(0, 19), CultureInfo.InvariantCulture);
                 var strDhRetorno = data.ToString("yyyy'-'MM'-'dd HH':'mm':'ss");
