@@ -143,9 +143,6 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                 LogRepositorio.GravarLog(LogDto);
             }
 
-            if (retornoNfCe == null)
-                return null;
-
             return retornoNfCe;
         }
 

@@ -19,7 +19,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
         {
             using (IDbConnection connection = new SqlConnection(AmbienteParametros.ConnectionString))
             {
-                var retorno = connection.Query<NotaDTO>(
+                return connection.Query<NotaDTO>(
                     Queries.QueryConsultaNfsPendentes(),
                     new
                     {
@@ -30,7 +30,6 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                     true,
                     null,
                     CommandType.StoredProcedure).ToList();
-                return retorno;
             }
         }
 
@@ -97,8 +96,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                     parameters.Add("@mensagem", xmlRetorno);
                     parameters.Add("@tipoMsg", tipoMsg);
                     parameters.Add("@chaveNfe", chaveNfe);
-                    var result = connection.Execute(Queries.QueryLxProcRetornoSefazNfe(), parameters);
-                    return result > 0;
+                    return connection.Execute(Queries.QueryLxProcRetornoSefazNfe(), parameters) > 0;
                 }
             }
             else

@@ -13,7 +13,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             if (senha == null)
                 throw new ArgumentNullException(nameof(senha));
             var cnpj = chaveNfe.Substring(6, 14);
-            var node = "<?xml version=\"1.0\" encoding=\"UTF-8\" ?> " +
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\" ?> " +
                     "<Cabecalho xmlns=\"http://www.beltaro.com.br/nfe\">" +
                     "<DadosCabecalho>" +
                     "<Usuario>" + SecurityElement.Escape(usuario) + "</Usuario>" +
@@ -29,8 +29,6 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                     "<senha></senha>" +
                     "</DadosEntrega>" +
                     "</Cabecalho>";
-
-            return node;
         }
 
         public static string XmlConsulta(string chaveNfe)
@@ -41,7 +39,7 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
             var serie = chaveNfe.Substring(22, 3);
             var num = chaveNfe.Substring(25, 9);
 
-            var node = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>"+
+            return "<?xml version=\"1.0\" encoding=\"UTF-8\"?>"+
                         "<ConsultaSituacaoBeltaro xmlns=\"http://www.beltaro.com.br/nfe\">"+
                         "<Emitente Cnpj=\"" + cnpj + "\">"+
                         "<Nota Sequencial=\"1\">" +
@@ -50,7 +48,6 @@ namespace Beltaro.Processar.Notas.Dados.Repositorio
                         "</Nota>"+
                         "</Emitente>"+
                         "</ConsultaSituacaoBeltaro>";
-            return node;
         }
     }
 }
