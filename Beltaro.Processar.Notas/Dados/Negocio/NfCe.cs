@@ -265,7 +265,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
             string msgFoxpro;
 
-            if (nota.Lj_lx_id_acao_pdv.Trim() == "R")
+            if (nota.Lj_lx_id_acao_pdv.Trim() == Rejeicao)
             {
                 NotasRepositorio.AtualizarStatusRejeicao(nota);
                 msgFoxpro = $"{retornoNfCe.cStat} - {retornoNfCe.xMotivo}";
@@ -286,7 +286,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                 LogRepositorio.GravarLog(LogDto);
             }
 
-            if (nota.Lj_lx_id_acao_pdv.Trim() == "A")
+            if (nota.Lj_lx_id_acao_pdv.Trim() == Aprovacao)
             {
                 #region Autorizacao
                 var msg = $"Retorno da nota {retornoNfCe.Autorizacao}" + $"Status: {retornoNfCe.cStat} Motivo: {retornoNfCe.xMotivo}";
@@ -296,7 +296,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
                 switch (retornoNfCe.Autorizacao.Trim())
                 {
-                    case "A":
+                    case Aprovacao:
                         NotasRepositorio.AtualizarStatusAutorizacao(nota, retornoNfCe);
                         LogDto = new DTO.LogDTO {
                             XMLProcedureGravar = "LX_RECEBIMENTO_PROTOCOLO_NFCE_SEFAZ",
@@ -314,7 +314,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                         LogRepositorio.GravarLog(LogDto);
 
                         break;
-                    case "R":
+                    case Rejeicao:
                         NotasRepositorio.AtualizarStatusRejeicao(nota);
                         msgFoxpro = $"{retornoNfCe.cStat} - {retornoNfCe.xMotivo}";
 
@@ -333,7 +333,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                         LogRepositorio.GravarLog(LogDto);
 
                         break;
-                    case "CPC":
+                    case CancelarEmitirProximaContingencia:
                         if (NotasRepositorio.AtualizarStatusCancelamento(nota, retornoNfCe))
                         {
                             NotasRepositorio.ExecLxCancelInvoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
@@ -376,7 +376,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                 #endregion
             }
 
-            if (nota.Lj_lx_id_acao_pdv.Trim() == "C")
+            if (nota.Lj_lx_id_acao_pdv.Trim() == Cancelamento)
             {
                 #region Cancelamento
                 var msg = $"Filial: {nota.Filial}NFC-e: {nota.Nf_numero} Serie: {nota.Serie_Nf}";
@@ -409,7 +409,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
                 switch (retornoNfCe.CancInut.Trim())
                 {
-                    case "A":
+                    case Aprovacao:
 
                         if (NotasRepositorio.AtualizarStatusCancelamento(nota, retornoNfCe))
                         {
@@ -434,7 +434,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                         }
                         break;
 
-                    case "R":
+                    case Rejeicao:
                         NotasRepositorio.AtualizarStatusRejeicaoCanc(nota);
                         msgFoxpro = $"{retornoNfCe.cStat} - {retornoNfCe.xMotivo}";
 
@@ -476,7 +476,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                 #endregion
             }
 
-            if (nota.Lj_lx_id_acao_pdv.Trim() == "I")
+            if (nota.Lj_lx_id_acao_pdv.Trim() == Inutilizacao)
             {
                 var msg = $"Retorno da nota {retornoNfCe.Autorizacao}" + $"Status: {retornoNfCe.cStat} Motivo: {retornoNfCe.xMotivo}";
                 if (retornoNfCe.cStat.Trim() != "100" && retornoNfCe.cStat.Trim() != "150" && retornoNfCe.CancInut.Trim() == "")
@@ -506,7 +506,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
                 switch (retornoNfCe.CancInut.Trim())
                 {
-                    case "A":
+                    case Aprovacao:
                         if (NotasRepositorio.AtualizarStatusInutilizacao(nota, retornoNfCe))
                         {
                             NotasRepositorio.ExecLxCancelInvoice(NotasRepositorio.ConsultaUltimoStatusNota(nota));
@@ -529,7 +529,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
                         }
                         break;
 
-                    case "R":
+                    case Rejeicao:
                         NotasRepositorio.AtualizarStatusRejeicaoInut(nota);
                         msgFoxpro = $"{retornoNfCe.cStat} - {retornoNfCe.xMotivo}";
 
