@@ -10,10 +10,10 @@ namespace Beltaro.ModuloRequisicaoExterna.Controllers
     public class LjReRepository
     {
         Sqlutil sql;
-        private DordaRel context { get; set; }
+        private ContextoRequisicao context { get; set; }
         List<ParamDb> _params = new List<ParamDb>();
 
-        public LjReRepository(DordaRel ctx)
+        public LjReRepository(ContextoRequisicao ctx)
         {
             this.context = ctx;
             this.sql = new Sqlutil(context.connection.getConn());

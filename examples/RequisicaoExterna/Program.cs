@@ -24,7 +24,7 @@ class Program
             return 1;
         }
 
-        var contexto = new DordaRel { connection = new Connection(args[0]), parameters = parametros };
+        var contexto = new ContextoRequisicao { connection = new Connection(args[0]), parameters = parametros };
         contexto.orderDataRepository = new OrderDataRepository(contexto.connection, parametros);
         var pedido = contexto.orderDataRepository.BaseModel;
         resultado = pedido.IsValid(parametros);

@@ -90,10 +90,10 @@ namespace Beltaro.Testes.RequisicaoExterna
             return cs;
         }
 
-        private static DordaRel Contexto(string cs, int pedido, decimal valor)
+        private static ContextoRequisicao Contexto(string cs, int pedido, decimal valor)
         {
             var parametros = new Parameters { CodigoFilial = "000001", NumPedido = pedido, ValorRe = valor, OrigemRe = "M" };
-            var contexto = new DordaRel { connection = new Connection(cs), parameters = parametros };
+            var contexto = new ContextoRequisicao { connection = new Connection(cs), parameters = parametros };
             contexto.orderDataRepository = new OrderDataRepository(contexto.connection, parametros);
             contexto.ljRe = new LjRe
             {

@@ -6,7 +6,7 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
     /// <summary>
     /// Contexto da requisição externa: conexão, parâmetros recebidos, registro da RE e dados do pedido.
     /// </summary>
-    public class DordaRel
+    public class ContextoRequisicao
     {
         public Connection connection { get; set; }
         public Parameters parameters { get; set; }
