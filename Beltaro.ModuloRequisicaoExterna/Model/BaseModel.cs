@@ -28,8 +28,8 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
                 return result;
             }
 
-            List<int> l = new List<int>() { 1, 2 };
-            if (!l.Any(x => x == order.LxTipoPreVenda))
+            List<int> tiposPreVenda = new List<int>() { 1, 2 };
+            if (!tiposPreVenda.Any(x => x == order.LxTipoPreVenda))
             {
                 result.Resultado = false;
                 result.Mensagem = "O pedido informado não corresponde á uma Pré-venda ou DAV.";

@@ -107,8 +107,8 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
         {
             var result = new Result();
             result.Resultado = true;
-            List<string> l = new List<string>() { "M", "I", "O" };
-            if (!l.Any(x => x == this.OrigemRe.ToUpper()))
+            List<string> origensValidas = new List<string>() { "M", "I", "O" };
+            if (!origensValidas.Any(x => x == this.OrigemRe.ToUpper()))
             {
                 result.Resultado = false;
                 result.Mensagem = "A origem da requisição é inválida.";
