@@ -19,26 +19,26 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
         public string IdEquipamentoDav { get; set; }
         public Order() { }
 
-        public Order(IDataReader dr1)
+        public Order(IDataReader dr)
         {
-            this.Completar(dr1);
+            this.Completar(dr);
         }
 
-        public void Completar(IDataReader dr1)
+        public void Completar(IDataReader dr)
         {
-            this.Pedido = dr1.GetInt32(dr1.GetOrdinal("PEDIDO"));
-            this.CcfVenda = dr1.GetInt32(dr1.GetOrdinal("CCF_VENDA"));
-            this.CodigoFilial = dr1.GetString(dr1.GetOrdinal("CODIGO_FILIAL_ORIGEM")).Trim();
-            this.IdEquipamentoDav = dr1.GetString(dr1.GetOrdinal("ID_EQUIPAMENTO_DAV")).Trim();
-            this.LxTipoPreVenda = dr1.GetByte(dr1.GetOrdinal("LX_TIPO_PRE_VENDA"));
-            this.SequencialPreVenda = dr1.GetString(dr1.GetOrdinal("SEQUENCIAL_PRE_VENDA")).Trim();
-            this.ValorTotal = dr1.GetDecimal(dr1.GetOrdinal("VALOR_TOTAL"));
-            this.Desconto = dr1.GetDecimal(dr1.GetOrdinal("DESCONTO"));
-            this.Frete = dr1.GetDecimal(dr1.GetOrdinal("FRETE"));
-            this.OutrasDespesas = dr1.GetDecimal(dr1.GetOrdinal("OUTRAS_DESPESAS"));
-            this.TipoPedido = dr1.GetInt16(dr1.GetOrdinal("TIPO_PEDIDO"));
-            this.Cliente = dr1.GetString(dr1.GetOrdinal("CODIGO_CLIENTE")).Trim();
-            this.CodigoClienteVarejo = dr1.GetString(dr1.GetOrdinal("CODIGO_CLIENTE_VAREJO")).Trim();
+            this.Pedido = dr.GetInt32(dr.GetOrdinal("PEDIDO"));
+            this.CcfVenda = dr.GetInt32(dr.GetOrdinal("CCF_VENDA"));
+            this.CodigoFilial = dr.GetString(dr.GetOrdinal("CODIGO_FILIAL_ORIGEM")).Trim();
+            this.IdEquipamentoDav = dr.GetString(dr.GetOrdinal("ID_EQUIPAMENTO_DAV")).Trim();
+            this.LxTipoPreVenda = dr.GetByte(dr.GetOrdinal("LX_TIPO_PRE_VENDA"));
+            this.SequencialPreVenda = dr.GetString(dr.GetOrdinal("SEQUENCIAL_PRE_VENDA")).Trim();
+            this.ValorTotal = dr.GetDecimal(dr.GetOrdinal("VALOR_TOTAL"));
+            this.Desconto = dr.GetDecimal(dr.GetOrdinal("DESCONTO"));
+            this.Frete = dr.GetDecimal(dr.GetOrdinal("FRETE"));
+            this.OutrasDespesas = dr.GetDecimal(dr.GetOrdinal("OUTRAS_DESPESAS"));
+            this.TipoPedido = dr.GetInt16(dr.GetOrdinal("TIPO_PEDIDO"));
+            this.Cliente = dr.GetString(dr.GetOrdinal("CODIGO_CLIENTE")).Trim();
+            this.CodigoClienteVarejo = dr.GetString(dr.GetOrdinal("CODIGO_CLIENTE_VAREJO")).Trim();
         }
     }
 }

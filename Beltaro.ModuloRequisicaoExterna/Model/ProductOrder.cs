@@ -13,21 +13,21 @@ namespace Beltaro.ModuloRequisicaoExterna.Model
         public string SituacaoTributaria { get; set; }
         public decimal DescontoItem { get; set; }
 
-        public ProductOrder(IDataReader dr1)
+        public ProductOrder(IDataReader dr)
         {
-            this.Completar(dr1);
+            this.Completar(dr);
         }
 
-        public void Completar(IDataReader dr1)
+        public void Completar(IDataReader dr)
         {
-            this.Qtde = dr1.GetInt32(dr1.GetOrdinal("QTDE"));
-            this.PrecoLiquido = dr1.GetDecimal(dr1.GetOrdinal("PRECO_LIQUIDO"));
-            this.OutrasDespesas = dr1.GetDecimal(dr1.GetOrdinal("OUTRAS_DESPESAS"));
-            this.DescontoItem = dr1.GetDecimal(dr1.GetOrdinal("DESCONTO_ITEM"));
-            this.CodBarra = dr1.GetString(dr1.GetOrdinal("CODIGO_BARRA")).Trim();
-            this.DescricaoProduto = dr1.GetString(dr1.GetOrdinal("DESCR_PRODUTO")).Trim();
-            this.Unidade = dr1.GetString(dr1.GetOrdinal("UNIDADE"));
-            this.SituacaoTributaria = dr1.GetString(dr1.GetOrdinal("SITUACAO_TRIBUTARIA")).Trim();
+            this.Qtde = dr.GetInt32(dr.GetOrdinal("QTDE"));
+            this.PrecoLiquido = dr.GetDecimal(dr.GetOrdinal("PRECO_LIQUIDO"));
+            this.OutrasDespesas = dr.GetDecimal(dr.GetOrdinal("OUTRAS_DESPESAS"));
+            this.DescontoItem = dr.GetDecimal(dr.GetOrdinal("DESCONTO_ITEM"));
+            this.CodBarra = dr.GetString(dr.GetOrdinal("CODIGO_BARRA")).Trim();
+            this.DescricaoProduto = dr.GetString(dr.GetOrdinal("DESCR_PRODUTO")).Trim();
+            this.Unidade = dr.GetString(dr.GetOrdinal("UNIDADE"));
+            this.SituacaoTributaria = dr.GetString(dr.GetOrdinal("SITUACAO_TRIBUTARIA")).Trim();
         }
     }
 }
