@@ -176,12 +176,11 @@ namespace Beltaro.ModuloRequisicaoExterna.Controllers
 
         public Result UpdateDataLjRe()
         {
-            var result = new Result
+            return new Result
             {
                 Resultado = true,
                 Mensagem = ""
             };
-            return result;
         }
     }
 }
