@@ -43,7 +43,7 @@ namespace Beltaro.POS1985.BO
         private bool IsLocalPath()
         {
             //Obtém infos da rede: Caminho e IPs
-            bool isRede = false;
+            bool isLocal = false;
             Uri uri = new Uri(RegistryUtil.LerRegistro("Default directory", AppName));
             IPAddress[] hostIPs = Dns.GetHostAddresses(uri.Host);
             IPAddress[] localIPs = Dns.GetHostAddresses(Dns.GetHostName());
@@ -54,12 +54,12 @@ namespace Beltaro.POS1985.BO
                 if (IPAddress.IsLoopback(hostIP)) break;
                 if (localIPs.Contains(hostIP))
                 {
-                    isRede = true;
+                    isLocal = true;
                 }
-                if (isRede) break;
+                if (isLocal) break;
             }
 
-            return isRede;
+            return isLocal;
         }
 
         private string GetVersionInstalled()
