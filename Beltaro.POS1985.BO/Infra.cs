@@ -64,7 +64,7 @@ namespace Beltaro.POS1985.BO
 
         private string GetVersionInstalled()
         {
-            string sw;
+            string versao;
             //Obtém o caminho do serviço instalado a partir do regedit
             string caminhoDoServicePack = RegistryUtil.LerRegistro("Default directory", AppName) + "ServicePack";
             string localFileName = Path.Combine(caminhoDoServicePack, "PackInfo.bin");
@@ -73,15 +73,15 @@ namespace Beltaro.POS1985.BO
             {
                 using (TextReader reader = new StreamReader(localFileName))
                 {
-                    sw = reader.ReadToEnd();
+                    versao = reader.ReadToEnd();
                 }
             }
             catch (Exception)
             {
-                sw = "7.X.X SP X";
+                versao = "7.X.X SP X";
             }
 
-            return sw;
+            return versao;
         }
 
         private string GetVersionDb()
