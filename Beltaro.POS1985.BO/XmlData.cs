@@ -25,7 +25,7 @@ namespace Beltaro.POS1985.BO
         {
             string _data = data.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
-            string xmlStringRequisicao = "" +
+            return "" +
                  "<?xml version='1.0' encoding='utf-8' ?> " +
                  "  <BeltaroFendatra> " +
                  "      <Authentication user='UPDATER_USER' password='UPDATER_PASSWORD' />  " +
@@ -36,8 +36,6 @@ namespace Beltaro.POS1985.BO
                  "          </Parameters>  " +
                  "  </Command>  " +
                  "  </BeltaroFendatra>";
-
-            return xmlStringRequisicao;
         }
 
 
@@ -59,7 +57,7 @@ namespace Beltaro.POS1985.BO
             string build = _versao[2].ToString();
             string revision = _versao[3].ToString();
 
-            string xmlStringRequisicaoPacote = "<?xml version='1.0' encoding='utf-8' ?> " +
+            return "<?xml version='1.0' encoding='utf-8' ?> " +
                                                " <BeltaroFendatra> " +
                                                "     <Authentication user='UPDATER_USER' password='UPDATER_PASSWORD' />  " +
                                                "     <Command> " +
@@ -75,9 +73,6 @@ namespace Beltaro.POS1985.BO
                                                "         </Parameters>  " +
                                                " </Command>  " +
                                                " </BeltaroFendatra>";
-
-            return xmlStringRequisicaoPacote;
-
         }
 
         public static NameValueCollection ConvertXmlToCollection(string sXml, string sNode)
