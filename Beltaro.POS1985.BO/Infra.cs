@@ -121,7 +121,7 @@ namespace Beltaro.POS1985.BO
 
             var WindowsAuthentication = RegistryUtil.LerRegistro("Windows authentication", AppName) == "1";
             var User = RegistryUtil.LerRegistro("User name", AppName);
-            var Pass = LxHash.ToString().Trim();
+            var Pass = LxHash.Trim();
 
             if (WindowsAuthentication)
             {

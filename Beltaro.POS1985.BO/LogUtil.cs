@@ -19,7 +19,7 @@ namespace Beltaro.POS1985.BO
                 }
                 catch (Exception exception)
                 {
-                    GravarLogErro(exception.Message.ToString());
+                    GravarLogErro(exception.Message);
                 }
             }
             

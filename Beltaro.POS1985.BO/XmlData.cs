@@ -52,10 +52,10 @@ namespace Beltaro.POS1985.BO
                 idBeltaro = "NULL";
             }
             string[] _versao = versao.Split('.');
-            string major = _versao[0].ToString();
-            string minor = _versao[1].ToString();
-            string build = _versao[2].ToString();
-            string revision = _versao[3].ToString();
+            string major = _versao[0];
+            string minor = _versao[1];
+            string build = _versao[2];
+            string revision = _versao[3];
 
             return "<?xml version='1.0' encoding='utf-8' ?> " +
                                                " <BeltaroFendatra> " +
@@ -93,7 +93,7 @@ namespace Beltaro.POS1985.BO
                 {
                     foreach (XmlNode node in childrenElement)
                     {
-                        parReturn.Add(node.LocalName.ToString(), node.InnerText.ToString());
+                        parReturn.Add(node.LocalName, node.InnerText);
                     }
                 }
                 return parReturn;
