@@ -21,7 +21,7 @@ namespace Beltaro.BlocoX
             return oSqlConn;
         }
 
-        public string ConnectionString(bool bWindowsAutentication, string strUser, string strPassword, string strSource, string strCalalog)
+        public string ConnectionString(bool bWindowsAutentication, string strUser, string strPassword, string strSource, string strCatalog)
         {
             string strConnectionString = "";
             if (bWindowsAutentication == true)
@@ -30,7 +30,7 @@ namespace Beltaro.BlocoX
                                                 "Integrated Security=SSPI ;" +
                                                 "data source=" + strSource + ";" +
                                                 "persist security info=false; " +
-                                                "initial catalog=" + strCalalog + ";";
+                                                "initial catalog=" + strCatalog + ";";
             }
             else
             {
@@ -39,7 +39,7 @@ namespace Beltaro.BlocoX
                                                 "password=" + strPassword + ";" +
                                                 "data source=" + strSource + ";" +
                                                 "persist security info=false; " +
-                                                "initial catalog=" + strCalalog + ";";
+                                                "initial catalog=" + strCatalog + ";";
             }
             return strConnectionString;
         }

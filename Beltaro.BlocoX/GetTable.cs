@@ -92,7 +92,7 @@ namespace Beltaro.BlocoX
         /// Faz o Update
         /// </summary>
         /// <returns>True ou exception</returns>
-        public List<object> LoadUpdate(string strInstucaoSql, int Timeout = -1)
+        public List<object> LoadUpdate(string strInstrucaoSql, int Timeout = -1)
         {
             string strErro = "";
 
@@ -101,7 +101,7 @@ namespace Beltaro.BlocoX
             try
             {
                 strErro = "new SqlCommand";
-                using (SqlCommand cmd = new SqlCommand(strInstucaoSql, objConexao))
+                using (SqlCommand cmd = new SqlCommand(strInstrucaoSql, objConexao))
                 {
                     strErro = "CommandType";
                     cmd.CommandType = CommandType.Text;
@@ -138,7 +138,7 @@ namespace Beltaro.BlocoX
                     objConexao.Dispose();
                 }
                 catch (Exception exRb) { }
-                throw new Exception("LoadUpdate(" + strErro + ")[" + strInstucaoSql + "] " + ex.Message + strRollBack, ex);
+                throw new Exception("LoadUpdate(" + strErro + ")[" + strInstrucaoSql + "] " + ex.Message + strRollBack, ex);
             }
         }
 
