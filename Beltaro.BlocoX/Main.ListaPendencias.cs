@@ -13,8 +13,8 @@ namespace Beltaro.BlocoX
         {
             if (m_UltQtdePendenciasRZ > 0)
             {
-                int intAcao = -1;
-                int lngCodigo = 0;
+                int intQtde = -1;
+                int intAcao = 0;
                 bool pbExibirMensagem = (blnExibirMensagem && (m_ContextoArq == eTipoArquivo.Todos || m_ContextoArq == eTipoArquivo.SohRZ));
                 if (Contexto != eTipoArquivo.Todos)
                 {
@@ -28,17 +28,17 @@ namespace Beltaro.BlocoX
                     {
                         if (m_UltQtdePendenciasRZ >= item.QTDE)
                         {
-                            intAcao = item.QTDE;
-                            lngCodigo = item.CONTEXTO;
-                            lngCodigo = item.ACAO;
+                            intQtde = item.QTDE;
+                            intAcao = item.CONTEXTO;
+                            intAcao = item.ACAO;
                             strMensagem = item.MENSAGEM;
                         }
                     }
                 }
 
-                if (intAcao != -1)
+                if (intQtde != -1)
                 {
-                    if (lngCodigo == 2)
+                    if (intAcao == 2)
                     {
                         m_BloquearPAF_RZ = true;
                     }
@@ -47,7 +47,7 @@ namespace Beltaro.BlocoX
                         m_BloquearPAF_RZ = false;
                     }
 
-                    if ((lngCodigo == 1 || lngCodigo == 2) & pbExibirMensagem)
+                    if ((intAcao == 1 || intAcao == 2) & pbExibirMensagem)
                     {
                         strMensagem = strMensagem.Replace("<qtde>", m_UltQtdePendenciasRZ.ToString());
                         strMensagem = strMensagem.Replace("\\n", cstCRLF);
@@ -69,8 +69,8 @@ namespace Beltaro.BlocoX
 
             if (m_UltQtdePendenciasEM > 0)
             {
-                int intAcao = -1;
-                int lngCodigo = 0;
+                int intQtde = -1;
+                int intAcao = 0;
                 bool pbExibirMensagem = (blnExibirMensagem && (m_ContextoArq == eTipoArquivo.Todos || m_ContextoArq == eTipoArquivo.SohEM));
                 if (Contexto != eTipoArquivo.Todos)
                 {
@@ -84,17 +84,17 @@ namespace Beltaro.BlocoX
                     {
                         if (m_UltQtdePendenciasEM >= item.QTDE)
                         {
-                            intAcao = item.QTDE;
-                            lngCodigo = item.CONTEXTO;
-                            lngCodigo = item.ACAO;
+                            intQtde = item.QTDE;
+                            intAcao = item.CONTEXTO;
+                            intAcao = item.ACAO;
                             strMensagem = item.MENSAGEM;
                         }
                     }
                 }
 
-                if (intAcao != -1)
+                if (intQtde != -1)
                 {
-                    if (lngCodigo == 2)
+                    if (intAcao == 2)
                     {
                         m_BloquearPAF_EM = true;
                     }
@@ -103,7 +103,7 @@ namespace Beltaro.BlocoX
                         m_BloquearPAF_EM = false;
                     }
 
-                    if ((lngCodigo == 1 || lngCodigo == 2) & pbExibirMensagem)
+                    if ((intAcao == 1 || intAcao == 2) & pbExibirMensagem)
                     {
                         strMensagem = strMensagem.Replace("<qtde>", m_UltQtdePendenciasEM.ToString());
                         strMensagem = strMensagem.Replace("\\n", cstCRLF);

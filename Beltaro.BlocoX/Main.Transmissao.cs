@@ -241,10 +241,10 @@ namespace Beltaro.BlocoX
             catch (Exception ex)
             {
                 bool blnJaLogouEmOutro = false;
-                int intIdBloqueto = 0;
+                int intIdBlocoX = 0;
                 if (objArquivo != null)
                 {
-                    intIdBloqueto = objArquivo.ID_BLOCOX;
+                    intIdBlocoX = objArquivo.ID_BLOCOX;
 
                     if (objArquivo.objArqBX != null)
                     {
@@ -256,7 +256,7 @@ namespace Beltaro.BlocoX
 
                 if (!blnJaLogouEmOutro)
                 {
-                    m_objLog.RegistrarLog((Log.LogDestino)(intIdBloqueto > 0 ? 2 : 1), Log.Ocorrencia.TransmissaoErro, ex.Message, intIdBloqueto);
+                    m_objLog.RegistrarLog((Log.LogDestino)(intIdBlocoX > 0 ? 2 : 1), Log.Ocorrencia.TransmissaoErro, ex.Message, intIdBlocoX);
                 }
             }
             
@@ -273,14 +273,14 @@ namespace Beltaro.BlocoX
                 while (!existTraco)
                 {
                     //Obtem-se o Recibo
-                    int Recibo = conteudoArquivo.IndexOf("-") + 1;
-                    if (Recibo == 0) { aux = ""; break; }
-                    aux = conteudoArquivo.Substring(Recibo, conteudoArquivo.Length - Recibo);
+                    int intPosicao = conteudoArquivo.IndexOf("-") + 1;
+                    if (intPosicao == 0) { aux = ""; break; }
+                    aux = conteudoArquivo.Substring(intPosicao, conteudoArquivo.Length - intPosicao);
                     string test = aux.Substring(4, 1);
                     string test2 = aux.Substring(9, 1);
                     string test3 = aux.Substring(14, 1);
                     if (test == "-" || test2 == "-" || test3 == "-") { existTraco = true; }
-                    if (existTraco) { aux = conteudoArquivo.Substring(Recibo - 9, 36); break; }//Se existe um numero recibo retornado então descarta tudo antes e pega a partir da ocorrencia de (-) e pega os 36 caracteres 
+                    if (existTraco) { aux = conteudoArquivo.Substring(intPosicao - 9, 36); break; }//Se existe um numero recibo retornado então descarta tudo antes e pega a partir da ocorrencia de (-) e pega os 36 caracteres 
                     else { conteudoArquivo = aux; }
                 }
             }
@@ -526,7 +526,7 @@ namespace Beltaro.BlocoX
 
             bool functionReturnValue = false;
 
-            bool blnSituacaoEstoque = false;
+            bool blnSucesso = false;
 
             m_blnPodeProcTimer = false;
 
@@ -548,11 +548,11 @@ namespace Beltaro.BlocoX
 
                 GetTable objTable = new GetTable(objDA);
 
-                blnSituacaoEstoque = GerarUmXML(objArquivo, objDA);
-                if (blnSituacaoEstoque == true)
+                blnSucesso = GerarUmXML(objArquivo, objDA);
+                if (blnSucesso == true)
                 {
-                    blnSituacaoEstoque = AssinarUmXML(objArquivo, objDA);
-                    if (blnSituacaoEstoque == true)
+                    blnSucesso = AssinarUmXML(objArquivo, objDA);
+                    if (blnSucesso == true)
                     {
                         m_objArquivoAtual = objArquivo;
                         lngExecucoesTimer = 0;
@@ -561,11 +561,11 @@ namespace Beltaro.BlocoX
                         aTimer.Interval = 1000;
                     }
                 }
-                if (!blnSituacaoEstoque)
+                if (!blnSucesso)
                 {
                     m_objArquivoAtual = null;
                 }
-                functionReturnValue = blnSituacaoEstoque;
+                functionReturnValue = blnSucesso;
             }
             catch (Exception ex)
             {

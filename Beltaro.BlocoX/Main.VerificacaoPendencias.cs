@@ -74,28 +74,28 @@ namespace Beltaro.BlocoX
                         + ", 0)";
                 }
 
-                List<dynamic> temp =
+                List<dynamic> lstPendencias =
                     cGetTable.LoadSelect(
                         strSql,
                         120 //tempo para executar a procedure de verificação de pendencias
                     );
                 m_DataHoraUltVerPendencias = DateTime.Now;
 
-                if (temp.Count() > 0)
+                if (lstPendencias.Count() > 0)
                 {
-                    if (temp[0].QTDE_PENDENCIAS_EM >= 0)
+                    if (lstPendencias[0].QTDE_PENDENCIAS_EM >= 0)
                     {
-                        m_UltQtdePendenciasEM = temp[0].QTDE_PENDENCIAS_EM;
+                        m_UltQtdePendenciasEM = lstPendencias[0].QTDE_PENDENCIAS_EM;
                     }
-                    if (temp[0].QTDE_PENDENCIAS_RZ >= 0)
+                    if (lstPendencias[0].QTDE_PENDENCIAS_RZ >= 0)
                     {
-                        m_UltQtdePendenciasRZ = temp[0].QTDE_PENDENCIAS_RZ;
+                        m_UltQtdePendenciasRZ = lstPendencias[0].QTDE_PENDENCIAS_RZ;
                     }
 
                     if (blnAtribuirPendencia)
                     {
                         m_lstArquivo.Clear();
-                        foreach (var dados in temp)
+                        foreach (var dados in lstPendencias)
                         {
                             if (dados.ID_BLOCOX > 0)
                             {

@@ -342,8 +342,8 @@ namespace Beltaro.BlocoX {
 					}
 				}
 			}
-			catch (Exception ex5) {
-				string strMensagem = strOperacao.Length > 0 ? "Erro ao " + strOperacao + ". " + ex5.Message : ex5.Message;
+			catch (Exception ex) {
+				string strMensagem = strOperacao.Length > 0 ? "Erro ao " + strOperacao + ". " + ex.Message : ex.Message;
 				m_objLog.RegistrarLog(Log.LogDestino.Arquivo, Log.Ocorrencia.GerarArqErro, strMensagem);
 				ListMessage(strMensagem );
 			}
