@@ -294,7 +294,7 @@ namespace Beltaro.BlocoX
 
         {
             //Saia se arquivo foi alterado porque foi cancelado por outro contexto
-            if ((object) objArquivo != (object) m_objArquivoAtual || objArquivo.SITUACAO == (int) eTipoSituacao.eSit_ErroGeracao ||
+            if (objArquivo != m_objArquivoAtual || objArquivo.SITUACAO == (int) eTipoSituacao.eSit_ErroGeracao ||
                 objArquivo.SITUACAO == (int) eTipoSituacao.eSit_GerarSucesso)
 
                 break;

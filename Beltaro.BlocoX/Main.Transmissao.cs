@@ -204,8 +204,7 @@ namespace Beltaro.BlocoX
                     List<dynamic> objListaXML = objTable.LoadSelect(strSql, 180);
                     if (objListaXML.Count() == 0)
                     {
-                        string msg2 = "Erro ao transmitir XML. Dados não encontrados em LJ_BLOCOX_XML para ID_BLOCOX = " + objArquivo.ID_BLOCOX.ToString() + ".";
-                        ListMessage(msg2);
+                        ListMessage("Erro ao transmitir XML. Dados não encontrados em LJ_BLOCOX_XML para ID_BLOCOX = " + objArquivo.ID_BLOCOX.ToString() + ".");
                     }
 
                     objArquivo.objArqBX.XmlEnvio = objListaXML[0].XML_ARQUIVO;
@@ -496,9 +495,7 @@ namespace Beltaro.BlocoX
                                 msgErro = msgErro + " aprovado. Recibo = " + objArquivo.RECIBO;
                             }
                             else {
-                                string msgErro2 = msgErro + " rejeitado. " + objArquivo.MSG_RET_SEFAZ; 
-                                msgErro = msgErro2;
-                                msgErro = msgErro2;                                 
+                                msgErro = msgErro + " rejeitado. " + objArquivo.MSG_RET_SEFAZ;
                             }                                
 
                             ListMessage(msgErro); 

@@ -328,12 +328,11 @@ namespace Beltaro.BlocoX {
 					VerificarPendencias(false, eTipo, true);
 					if (m_objArquivoAtual != null) { //Encontrou algum arquivo pendente
 						Md_BlocoXArquivo BlocoX = m_objArquivoAtual;
-						Main.eTipoArquivo eTipo1 = eTipo;
 						m_ContextoProc = eTipo;
 						m_AcaoAtual = eAcaoAtual.GerandoArquivo;
 						GerarUmArquivoInterno(m_objArquivoAtual);
 						m_AcaoAtual = eAcaoAtual.ProcessandoArquivo;
-						FinalizarSolicitacaoProc(BlocoX, eTipo1);
+						FinalizarSolicitacaoProc(BlocoX, eTipo);
 						blnRetorno = true;
 					}
 					else {

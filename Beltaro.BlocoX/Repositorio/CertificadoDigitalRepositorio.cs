@@ -60,7 +60,7 @@ namespace Beltaro.BlocoX.Repositorio
                     sqlCmd.Parameters.AddWithValue("@data_para_transferencia", SqlDbType.DateTime).Value = DateTime.Now;
 
                     sqlCon.Open();
-                    int intExecute = Convert.ToInt32(sqlCmd.ExecuteNonQuery());
+                    int intExecute = sqlCmd.ExecuteNonQuery();
                     if (contador == 0)
                     {
                         contador = intExecute;
@@ -95,7 +95,7 @@ namespace Beltaro.BlocoX.Repositorio
 
                         sqlCmd.Parameters.AddWithValue("@Id", SqlDbType.Int).Value = idValue.Replace("'", "");
                         sqlCon.Open();
-                        int intExecute = Convert.ToInt32(sqlCmd.ExecuteNonQuery());
+                        int intExecute = sqlCmd.ExecuteNonQuery();
 
                         if (contador == 0)
                         {
