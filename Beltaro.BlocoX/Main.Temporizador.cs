@@ -281,7 +281,7 @@ namespace Beltaro.BlocoX
                                     case 1:
                                         /* ####################### ETAPA: GERAR (SITUACAO='0' ou '1'): ####################### */
                                         m_AcaoAtual = eAcaoAtual.GerandoArquivo;
-                                        if (m_ETipo == 1)
+                                        if (m_ETipo == EnumTipoExecucao.ACBrLib)
                                         {
                                             if (m_objArquivoAtual.TIPO_ARQUIVO == "RZ")
                                             {
@@ -304,7 +304,7 @@ namespace Beltaro.BlocoX
                                     case 2:
                                         /* ####################### ETAPA: ASSINAR (SITUACAO='2'): ######################## */
                                         m_AcaoAtual = eAcaoAtual.AssinandoArquivo;
-                                        if (m_ETipo == 1)
+                                        if (m_ETipo == EnumTipoExecucao.ACBrLib)
                                         {
                                             Aguardar(1);
                                         }

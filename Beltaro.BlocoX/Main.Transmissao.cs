@@ -50,7 +50,7 @@ namespace Beltaro.BlocoX
                 {
                     string strSql;
 
-                    if (m_ETipo == 1)
+                    if (m_ETipo == EnumTipoExecucao.ACBrLib)
                     {
                         Aguardar(1);
                         objTable.BeginTran(true);
@@ -255,7 +255,7 @@ namespace Beltaro.BlocoX
 
                 if (!blnJaLogouEmOutro)
                 {
-                    m_objLog.RegistrarLog((Log.LogDestino)(intIdBlocoX > 0 ? 2 : 1), Log.Ocorrencia.TransmissaoErro, ex.Message, intIdBlocoX);
+                    m_objLog.RegistrarLog(intIdBlocoX > 0 ? Log.LogDestino.Ambos : Log.LogDestino.Arquivo, Log.Ocorrencia.TransmissaoErro, ex.Message, intIdBlocoX);
                 }
             }
             
@@ -478,7 +478,7 @@ namespace Beltaro.BlocoX
                         break;
                     case 5:
                     case 6:                        
-                        if (m_ContextoOperacao != 0) {
+                        if (m_ContextoOperacao != eContextoOperacao.Normal) {
                             string msgErro = "Arquivo ";
 
                             if (objArquivo.TIPO_ARQUIVO == "RZ")
