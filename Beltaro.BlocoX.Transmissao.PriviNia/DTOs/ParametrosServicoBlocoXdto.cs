@@ -63,23 +63,23 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.DTOs
         /// <summary>
         /// Inicializa a classe apartir de um DataReader de dados.
         /// </summary>
-        /// <param name="dr1"></param>
-        public ParametrosServicoBlocoXdto(IDataReader dr1)
+        /// <param name="dr"></param>
+        public ParametrosServicoBlocoXdto(IDataReader dr)
         {
             TipoAmbiente = TipoAmbienteBlocoX.Homologacao;
             m_ECodigoRetorno = -1;
 
-            Completar(dr1);
+            Completar(dr);
         }
         #endregion
 
-        public void Completar(IDataReader dr1)
+        public void Completar(IDataReader dr)
         {
-            this.UrlEnvio = dr1.GetString(dr1.GetOrdinal("URL_ENVIO")).Trim();
-            this.UrlConsulta = dr1.GetString(dr1.GetOrdinal("URL_CONSULTA")).Trim();
-            this.Cnpj = dr1.GetString(dr1.GetOrdinal("CGC_CPF")).Trim();
-            this.CertSubject = dr1.GetString(dr1.GetOrdinal("CERT_SUBJECT")).Trim();
-            this.UF = dr1.GetString(dr1.GetOrdinal("UF")).Trim();
+            this.UrlEnvio = dr.GetString(dr.GetOrdinal("URL_ENVIO")).Trim();
+            this.UrlConsulta = dr.GetString(dr.GetOrdinal("URL_CONSULTA")).Trim();
+            this.Cnpj = dr.GetString(dr.GetOrdinal("CGC_CPF")).Trim();
+            this.CertSubject = dr.GetString(dr.GetOrdinal("CERT_SUBJECT")).Trim();
+            this.UF = dr.GetString(dr.GetOrdinal("UF")).Trim();
         }
     }
 }
