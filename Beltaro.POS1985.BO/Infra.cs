@@ -92,11 +92,11 @@ namespace Beltaro.POS1985.BO
             //Tratativa para extrair a versão do service pack ATIVO
             using (SqlConnection con = new SqlConnection(this.CriarStringConexaoSql()))
             {
-                con.Open();
                 using (SqlCommand cmd = new SqlCommand(sql, con))
                 {
                     try
                     {
+                        con.Open();
                         versao = cmd.ExecuteScalar().ToString();
                     }
                     catch (Exception exception)

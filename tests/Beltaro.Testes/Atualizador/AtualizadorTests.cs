@@ -78,6 +78,12 @@ namespace Beltaro.Testes.Atualizador
             var arquivo = ArquivoTemporario();
             new Beltaro.POS1985.BO.Infra { AppName = App, LxHash = "sa" }.LimparAmbiente();
             Assert.True(File.Exists(arquivo));
+
+            Instalado("7.1.0 SP 3");
+            using (var chave = Registry.CurrentUser.CreateSubKey(@"Software\Beltaro Sistemas\" + App))
+                chave.SetValue("Database", "BANCO_INEXISTENTE"); // banco fora do alcance: a versão do banco vem vazia
+            new Beltaro.POS1985.BO.Infra { AppName = App, LxHash = "sa" }.LimparAmbiente();
+            Assert.True(File.Exists(arquivo));
             File.Delete(arquivo);
         }
 
