@@ -94,7 +94,16 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
             consulta.Endpoint.Name = "ServicoNfe";
 
-            nota.XmlRetorno = consulta.ConsultaCompleta(xmlHeader, xmlConsultaNFe);
+            try
+            {
+                nota.XmlRetorno = consulta.ConsultaCompleta(xmlHeader, xmlConsultaNFe);
+                consulta.Close();
+            }
+            catch
+            {
+                consulta.Abort();
+                throw;
+            }
 
             ValueCollection = Beltaro.POS1985.BO.XmlData.ConvertXmlToCollection(nota.XmlRetorno, "infProt");
 
@@ -117,7 +126,7 @@ namespace Beltaro.Processar.Notas.Dados.Negocio
 
                 if (ValueCollection.Count > 0)
                 {
-                    ValueCollection["XMotivo"].Contains("Rejeicao");
+                    ValueCollection["XMotivo"]?.Contains("Rejeicao");
                 }
 
                 if (NotasRepositorio.ObterUltimoStatusNota(nota) == 5)
