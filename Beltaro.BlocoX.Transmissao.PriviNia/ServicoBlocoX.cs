@@ -13,8 +13,8 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia
     public class ServicoBlocoX
     {
         private readonly IBlocoX _arquivoBlocoX;
-        private static string _enderecoWebservice;
-        private static TipoAmbienteBlocoX _tipoAmbiente;
+        private string _enderecoWebservice;
+        private TipoAmbienteBlocoX _tipoAmbiente;
         private RecepcaoSoap _recepcaoArquivoBlocoX;
         private ParametrosServicoBlocoXdto _parametrosDto;
         public X509Certificate2 Certificado { get; set; }
@@ -59,7 +59,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia
                     break;
             }
 
-            if (string.IsNullOrEmpty(_parametrosDto.UrlConsulta))
+            if (tipoAcaoComunicaoSefazBlocoX != TipoAcaoComunicaoSefazBlocoX.Enviar && string.IsNullOrEmpty(_parametrosDto.UrlConsulta))
             {
                 throw new NullParameterBlocoXException("ReciboUrlConsulta",
                     "Parâmetro não pode ser null ou vazio.");
@@ -92,7 +92,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia
             }
             catch (Exception ex)
             {
-                throw new ArgumentException("Falha ao Consultar Arquivo do Bloco X na SEFAZ." + ex.Message);
+                throw new ArgumentException("Falha ao Consultar Arquivo do Bloco X na SEFAZ." + ex.Message, ex);
             }
         }
 

@@ -68,6 +68,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.DTOs
         {
             TipoAmbiente = TipoAmbienteBlocoX.Homologacao;
             m_ECodigoRetorno = -1;
+            m_ETempoRespostaConsulta = 180;
 
             Completar(dr);
         }

@@ -8,7 +8,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Excecoes
     public class NullParameterBlocoXException : ArgumentNullException
     {
         public NullParameterBlocoXException() : base() { }
-        public NullParameterBlocoXException(string message) : base(message) { }
+        public NullParameterBlocoXException(string message) : base(null, message) { }
         public NullParameterBlocoXException(string paramName, string message) : base(paramName, message) { }
         public NullParameterBlocoXException(string message, Exception inner) : base(message, inner) { }
     }

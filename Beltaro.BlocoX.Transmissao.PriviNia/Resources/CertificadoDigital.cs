@@ -99,7 +99,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Resources
         public static string AssinarXml(string xml, X509Certificate2 certificate = null)
         {
             m_InfoLog = "AssinarXML=";
-            RSACryptoServiceProvider privateKey = certificate.HasPrivateKey ? (RSACryptoServiceProvider)certificate.PrivateKey : null;
+            RSA privateKey = certificate.HasPrivateKey ? certificate.GetRSAPrivateKey() : null;
 
             try
             {

@@ -55,7 +55,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Util
             }
             catch (Exception tException)
             {
-                throw new Exception(tException.Message);
+                throw new Exception(tException.Message, tException);
             }
         }
 

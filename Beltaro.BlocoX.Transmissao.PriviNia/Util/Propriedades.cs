@@ -14,7 +14,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Util
                 {
                     if (string.IsNullOrEmpty((string)propriedade.GetValue(classe)))
                     {
-                        throw new ArgumentNullException($"A propriedade {propriedade.Name} não foi preenchida. Verifique.");
+                        throw new ArgumentNullException(propriedade.Name, $"A propriedade {propriedade.Name} não foi preenchida. Verifique.");
                     }
                 }
             }

@@ -36,7 +36,7 @@ namespace Beltaro.BlocoX.Transmissao.PriviNia.Util
             }
             catch (Exception ex)
             {
-                throw new Exception(ex.Message);
+                throw new Exception(ex.Message, ex);
             }            
             return retornoSefaz;
         }

@@ -42,6 +42,7 @@ namespace Beltaro.Testes.BlocoX
             Assert.Equal("12345678000195", parametros.Cnpj);
             Assert.Equal(loja.Certificado.Subject, parametros.CertSubject);
             Assert.Equal("SC", parametros.UF);
+            Assert.Equal(180, parametros.ETempoRespostaConsulta);
             Assert.Null(ParametrosBlocoXRepository.BuscarParametrosBlocoX("999999", loja.Cs).UrlEnvio);
         }
 
@@ -80,6 +81,10 @@ namespace Beltaro.Testes.BlocoX
             arquivo.Mensagem = "x";
             Servico(arquivo).ValidarArquivo(); // homologação: valida localmente
             Assert.Equal("", arquivo.Mensagem);
+
+            var soEnvio = ParametrosBlocoXRepository.BuscarParametrosBlocoX("000001", loja.Cs);
+            Servico(arquivo, new ParametrosServicoBlocoXdto { UrlEnvio = soEnvio.UrlEnvio, Cnpj = soEnvio.Cnpj }).TransmitirArquivo(); // sem URL de consulta
+            Assert.Equal(36, arquivo.Recibo.Length);
         }
 
         [Fact]
