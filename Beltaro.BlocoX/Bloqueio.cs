@@ -51,13 +51,14 @@ namespace Beltaro.BlocoX
                 using (SqlCommand cmd = new SqlCommand(cmdText, conn))
                 {
                     cmd.CommandType = CommandType.Text;
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
                 BloqueioRealizado = true;
             }
             catch (System.Exception)
             {
                 BloqueioRealizado = false;
+                conn.Close();
             }
             return BloqueioRealizado;
         }
@@ -82,7 +83,7 @@ namespace Beltaro.BlocoX
                     using (SqlCommand cmd = new SqlCommand(cmdText, conn))
                     {
                         cmd.CommandType = CommandType.Text;
-                        cmd.ExecuteReader();
+                        cmd.ExecuteNonQuery();
                     }
                 }
                 catch (System.Exception)

@@ -232,7 +232,11 @@ namespace Beltaro.BlocoX
                 #region Procesamento completo 
                 Resultado = Banco.LoadSelect(strSQLConsulta);
                 if (Resultado.Count() == 0)
+                {
                     strMsgErro = "Erro ao " + strAcao + ". Dados não encontrados em LJ_BLOCOX_CONTROLE_GERA_XML.";
+                    Log.RegistrarLog(Log.LogDestino.Ambos, Log.Ocorrencia.GerarArqErro, strMsgErro, objArquivo.ID_BLOCOX);
+                    ListMessage(strMsgErro);
+                }
                 else
                 {
                     objArquivo.ID_BLOCOX = Resultado[0].ID_BLOCOX;
@@ -248,7 +252,7 @@ namespace Beltaro.BlocoX
                         ListMessage(strMsgErro);
                     }
                 }
-                GerarUmXML = true;
+                GerarUmXML = strMsgErro.Length == 0;
                 #endregion Procesamento completo
 
             }

@@ -117,6 +117,7 @@ namespace Beltaro.BlocoX
 				var msg = "Erro nas informações de conexão. " + e.Message;
 				m_objLog.RegistrarLog(Log.LogDestino.Arquivo, Log.Ocorrencia.IniciarBXErro, msg);
 				ListMessage(msg);
+				return false;
 			}
 
 			try
@@ -367,7 +368,7 @@ namespace Beltaro.BlocoX
 
                 case eTipoArquivo.EspecificoEM:
 
-                    Estah = m_ContextoProc != eTipoArquivo.EspecificoRZ;
+                    Estah = m_ContextoProc != eTipoArquivo.EspecificoEM;
 
                     break;
 
@@ -462,6 +463,8 @@ namespace Beltaro.BlocoX
 
                     TipoMsg = Log.Ocorrencia.ControlarArquivosErro;
                 }
+
+                m_SInterrupt.Status = eInterrupStatus.SemSolicitacao;
             }
             else
 
@@ -554,7 +557,6 @@ namespace Beltaro.BlocoX
             }
         }
 
-        m_SInterrupt.Status = eInterrupStatus.SemSolicitacao;
         return ret;
     }
 

@@ -475,8 +475,10 @@ namespace Beltaro.BlocoX
                         m_blnPodeProcTimer = true;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    m_objLog.RegistrarLog(Log.LogDestino.Arquivo, Log.Ocorrencia.ControlarArquivosErro, ex.Message);
+                    m_AcaoAtual = eAcaoAtual.StandBy;
                     m_blnPodeProcTimer = true;
                 }
 

@@ -204,7 +204,9 @@ namespace Beltaro.BlocoX
                     List<dynamic> objListaXML = objTable.LoadSelect(strSql, 180);
                     if (objListaXML.Count() == 0)
                     {
-                        ListMessage("Erro ao transmitir XML. Dados não encontrados em LJ_BLOCOX_XML para ID_BLOCOX = " + objArquivo.ID_BLOCOX.ToString() + ".");
+                        msg = "Erro ao transmitir XML. Dados não encontrados em LJ_BLOCOX_XML para ID_BLOCOX = " + objArquivo.ID_BLOCOX.ToString() + ".";
+                        ListMessage(msg);
+                        throw new Exception(msg);
                     }
 
                     objArquivo.objArqBX.XmlEnvio = objListaXML[0].XML_ARQUIVO;
@@ -509,7 +511,7 @@ namespace Beltaro.BlocoX
             {
                 string strMsg = "Erro ao tratar retorno da SEFAZ. " + ex.Message;
                 m_objLog.RegistrarLog(Log.LogDestino.Ambos, Log.Ocorrencia.Generico, strMsg, objArquivo.ID_BLOCOX);
-                ListMessage(strMsg + ex.Message);
+                ListMessage(strMsg);
             }
 
             return functionReturnValue;
@@ -533,7 +535,7 @@ namespace Beltaro.BlocoX
             
             if (objArquivo.TIPO_ARQUIVO == "EM")
             {
-                if (ProcessoEstoqueBloqueado)
+                if (!ProcessoEstoqueBloqueado)
                 {
                     ProcessoEstoqueBloqueado = bloqueio.BloquearProcessamentoEstoque();
                 }

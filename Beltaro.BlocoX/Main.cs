@@ -384,11 +384,11 @@ namespace Beltaro.BlocoX {
 
 				SqlCommand objSel = new SqlCommand(strSQL, _dadosAcesso.objCnx);
 				objSel.Parameters.AddWithValue("@CodigoFilial", _dadosAcesso.strCodigoFilial);
-				SqlDataReader objReader = objSel.ExecuteReader();
-				while (objReader.Read()) {
-					m_objParamSvrBXdto.Completar(objReader);
+				using (SqlDataReader objReader = objSel.ExecuteReader()) {
+					while (objReader.Read()) {
+						m_objParamSvrBXdto.Completar(objReader);
+					}
 				}
-				objReader.Close();
 				
 				if (CertSubject.Length > 0)
 					m_objParamSvrBXdto.CertSubject = CertSubject;
@@ -447,7 +447,7 @@ namespace Beltaro.BlocoX {
 					m_intDiasEMNaoPendencia = 0;
 				}
 			}
-			catch (IOException ex) {
+			catch (Exception ex) {
 				string strMensagem = "Não foi possível " + strOperacao + ". " + ex.Message;
 				ListMessage(strMensagem);
 			}

@@ -142,14 +142,13 @@ namespace Beltaro.BlocoX.Repositorio
                     sqlConnection.Open();
                 }
 
-                SqlDataReader reader = sqlCmd.ExecuteReader();
-
-                while (reader.Read())
+                using (SqlDataReader reader = sqlCmd.ExecuteReader())
                 {
-                    certificadoDigitalDTO = new CertificadoDigitalDTO(reader);
+                    while (reader.Read())
+                    {
+                        certificadoDigitalDTO = new CertificadoDigitalDTO(reader);
+                    }
                 }
-
-                reader.Close();
 
             }
             catch (SqlException e)

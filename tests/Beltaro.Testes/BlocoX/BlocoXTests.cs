@@ -83,6 +83,8 @@ namespace Beltaro.Testes.BlocoX
             Assert.NotEqual(rz, em);
             Assert.Equal(3, loja.Valor("SELECT SITUACAO FROM LJ_BLOCOX_CONTROLE_GERA_XML WHERE CODIGO_FILIAL = '000001' AND ID_BLOCOX = " + em));
             Assert.Contains("<BLocoX_Estoque", XmlDoArquivo(em));
+            Assert.Equal(0, main.GerarUmArquivo(2, loja.FimPrimeiroMes.AddMonths(1), 0, 0, "")); // com um EM específico em andamento, outro é recusado
+            Assert.Contains("Ação não realizada. Existe arquivo de Estoque Mensal sendo gerado ou transmitido no momento.", LojaBlocoX.Mensagens(main));
             Assert.True(File.Exists(loja.Pasta + @"\BLOCOX\EM" + loja.FimPrimeiroMes.ToString("yyyyMM") + ".xml"));
             Assert.DoesNotContain(LojaBlocoX.Mensagens(main), m => m.StartsWith("Erro"));
         }
@@ -101,6 +103,22 @@ namespace Beltaro.Testes.BlocoX
             Assert.Contains("Parâmetro IdEquipamento é obrigatório quando Tipo = 1.", mensagens);
             Assert.Contains("Parâmetro Tipo (3) com conteúdo inválido.", mensagens);
             Assert.Contains("Parâmetro Tipo (3) com conteúdo inválido para o contexto (1).", mensagens);
+        }
+
+        [Fact]
+        public void IniciarAvisaDeParametroOuConfiguracaoInvalidos()
+        {
+            var outro = new Main();
+            Assert.False(outro.IniciarBlocoX(false, "sa", "sa", "127.0.0.1," + Beltaro.Testes.Infra.Servicos.PortaSqlServer, "BLOCOX_TESTE", loja.Pasta, "000001", "001",
+                LojaBlocoX.Equipamento, "1.0", "123456", DateTime.Today, 0, 7));
+            Assert.Contains("Parâmetro BloqueioPAF com conteúdo inválido (7).", LojaBlocoX.Mensagens(outro));
+
+            // banco fora do alcance: o PDV recebe os avisos em vez de uma exceção
+            main.IniciarBlocoX(false, "sa", "sa", "127.0.0.1," + Beltaro.Testes.Infra.Servicos.PortaSqlServer, "BANCO_INEXISTENTE", loja.Pasta, "000001", "001",
+                LojaBlocoX.Equipamento, "1.0", "123456", DateTime.Today, 0);
+            var mensagens = LojaBlocoX.Mensagens(main);
+            Assert.Contains(mensagens, m => m.StartsWith("Erro ao tentar conectar com o banco de dados."));
+            Assert.Contains(mensagens, m => m.StartsWith("Não foi possível carregar configurações de URLs, CNPJ e certificado digital."));
         }
 
         [Fact]
@@ -186,6 +204,14 @@ namespace Beltaro.Testes.BlocoX
             }
             Assert.Equal(1, loja.Valor("SELECT COUNT(*) FROM BLOCOX_CERTIFICADO_DIGITAL WHERE CODIGO_FILIAL = '000002'"));
             Assert.Equal(2, loja.Valor("SELECT COUNT(*) FROM BLOCOX_CERTIFICADO_DIGITAL WHERE CODIGO_FILIAL = '000001' AND INATIVO = 0"));
+
+            // Uma linha que não se lê fecha o leitor: a conexão de quem chamou continua servindo.
+            Beltaro.Testes.Infra.Servicos.Executar(loja.Cs, "UPDATE BLOCOX_CERTIFICADO_DIGITAL SET DATA_PARA_TRANSFERENCIA = NULL");
+            using (var con = new System.Data.SqlClient.SqlConnection(loja.Cs))
+            {
+                Assert.ThrowsAny<Exception>(() => CertificadoDigitalRepositorio.ObterListaCadeiaDeCertificados("000001", con));
+                Assert.Equal("00000112345678000195" + "12345678000195", CertificadoDigitalRepositorio.ObterInformacoesAdicionais("000001", con));
+            }
         }
 
         [Fact]
